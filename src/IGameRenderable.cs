@@ -1,0 +1,10 @@
+namespace StickRun
+{
+    /// <summary>
+    /// Implemented by anything drawn through the render scene.
+    /// </summary>
+    interface IGameRenderable
+    {
+        void render(Camera c);
+    }
+}
