@@ -5,6 +5,8 @@ using Microsoft.Xna.Framework;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Color = System.Windows.Media.Color;
+using Matrix = Microsoft.Xna.Framework.Matrix;
 
 namespace StickRun
 {

@@ -1,8 +1,6 @@
 namespace StickRun
 {
     using System.Collections.Generic;
-    using Box2DX.Common;
-    using Box2DX.Dynamics;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;

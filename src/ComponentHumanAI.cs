@@ -159,9 +159,7 @@ namespace StickRun
 
                 if (!m_weaponSelect.hasPickedUp("shotgun"))
                 {
-                    // This branch adds "pickup_grenade" objects, as the grenade branch does, so
-                    // the same pickups can appear twice in the list.
-                    List<GameObject> pickups = getObjectManager().getObjectsByTypeName("pickup_grenade");
+                    List<GameObject> pickups = getObjectManager().getObjectsByTypeName("pickup_shotgun");
 
                     foreach (GameObject pickup in pickups)
                     {

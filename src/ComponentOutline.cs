@@ -4,6 +4,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Windows;
+using Color = System.Windows.Media.Color;
+using Point = System.Windows.Point;
 
 
 namespace StickRun {

@@ -5,6 +5,8 @@ using System.Windows.Shapes;
 using System.Windows.Media;
 
 using Microsoft.Xna.Framework;
+using Color = System.Windows.Media.Color;
+using Matrix = Microsoft.Xna.Framework.Matrix;
 
 
 

@@ -3,7 +3,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Box2D.XNA;
 using Box2D.XNA.Contributions.Utilities.ConvexDecomposition;
-using System.Windows.Media;
 
 namespace StickRun
 {

@@ -2,9 +2,7 @@ namespace StickRun
 {
     using System;
     using Microsoft.Xna.Framework;
-    using Box2DX.Common;
-    using Box2DX.Collision;
-    using Box2DX.Dynamics;
+    using Box2D.XNA;
 
     /// <summary>
     /// Projectile behaviour for bullets, rockets and grenades: steers the physics body each frame,

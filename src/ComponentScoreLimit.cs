@@ -134,7 +134,7 @@ namespace StickRun
 
 
 
-        void drawWhiteBackedString(int font, string st, Microsoft.Xna.Framework.Vector2 pos, Microsoft.Xna.Framework.Graphics.Color col)
+        void drawWhiteBackedString(int font, string st, Microsoft.Xna.Framework.Vector2 pos, Microsoft.Xna.Framework.Color col)
         {
         }
 

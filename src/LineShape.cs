@@ -200,7 +200,7 @@ namespace StickRun
 			{
 				Vector3 transformedPoint = Vector3.Transform(v,translation);
 
-				if (whichCorner == VectorCharacter.Corners.MIN_CORNER)
+				if (whichCorner == VectorCharacter.Corners.MinCorner)
 				{
 					if (transformedPoint.X < firstPoint.X)
 						firstPoint.X = transformedPoint.X;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using Microsoft.Xna.Framework;
+using Color = System.Windows.Media.Color;
 
 namespace StickRun
 {
