@@ -161,10 +161,15 @@ namespace StickRun.Tests
             Assert.DoesNotContain(m_game.Page.LayoutRoot.Children, e => e is MediaElement && ((MediaElement)e).Source != null);
             m_game.click(400, 165);
             Assert.Contains("Music: On", m_game.texts());
+            MediaElement.TakePlayed();
             m_game.click(400, 215);
             Assert.Contains("SFX: Off", m_game.texts());
+            m_game.Resource.getAudioManager().playCue("data/rifle.wav");
+            Assert.Empty(MediaElement.TakePlayed());
             m_game.click(400, 215);
             Assert.Contains("SFX: On", m_game.texts());
+            m_game.Resource.getAudioManager().playCue("data/rifle.wav");
+            Assert.Equal(new[] { "data/rifle.wav" }, MediaElement.TakePlayed());
 
             m_game.click(400, 265);
             Assert.Equal("view_controls_pause", m_game.state());

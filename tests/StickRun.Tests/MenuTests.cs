@@ -85,18 +85,13 @@ namespace StickRun.Tests
         }
 
         [Fact]
-        public void ResourcesMatchEachPathPartIgnoringCase()
+        public void ResourcesMatchEachPathPartIgnoringCaseAndAMissingOneIsNull()
         {
             Assert.Contains("image=data/Logo.png", screen());
             var info = Application.GetResourceStream(new Uri("DATA/logo.PNG", UriKind.Relative));
             Assert.NotNull(info);
             Assert.EndsWith(Path.Combine("data", "Logo.png"), ((FileStream)info.Stream).Name);
             info.Stream.Dispose();
-        }
-
-        [Fact]
-        public void MissingResourceIsNull()
-        {
             Assert.Null(Application.GetResourceStream(new Uri("data/no_such_file.png", UriKind.Relative)));
             Assert.Null(Application.GetResourceStream(new Uri("no_such_folder/Logo.png", UriKind.Relative)));
         }
