@@ -33,7 +33,7 @@ namespace StickRun.Host
                     output.WriteLine("rect " + place(e) + " " + format(rect.Width) + "x" + format(rect.Height) + opacity + image);
                 }
             }
-            output.WriteLine("lines " + elements.OfType<Line>().Count());
+            output.WriteLine("lines " + elements.OfType<Line>().Count(l => l.Visibility == Visibility.Visible));
             output.WriteLine("polygons " + elements.OfType<Polygon>().Count());
             MediaElement music = elements.OfType<MediaElement>().FirstOrDefault(m => m.Source != null);
             output.WriteLine("music " + (music == null ? "none" : music.Source.OriginalString + " " + music.CurrentState));

@@ -171,6 +171,8 @@ namespace StickRun
                 t.Matrix = m;
                 state.setMatrix(t);
                 state.setColor(c);
+                foreach (Line l in state.m_lineList)
+                    l.Visibility = state.m_enabled ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             }
         }
 

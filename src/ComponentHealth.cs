@@ -1,8 +1,9 @@
 namespace StickRun
 {
     /// <summary>
-    /// Holds an object's health. Damage lowers it and keeps the controlling player's health bar in
-    /// step; the first time it reaches zero the object is destroyed and the damaging player scores.
+    /// Holds an object's health. Damage lowers it; damage and setHealth keep the controlling player's
+    /// health bar in step; the first time it reaches zero the object is destroyed and the damaging
+    /// player scores.
     /// </summary>
     class ComponentHealth : GameComponent
     {
@@ -23,6 +24,11 @@ namespace StickRun
         public void setHealth(float health)
         {
             m_health = health;
+            ComponentHumanPlayer controller = getControllingPlayer();
+            if (controller != null)
+            {
+                controller.setHumanoidHealth(m_health);
+            }
         }
 
         public override void sendMessage(Message msg)

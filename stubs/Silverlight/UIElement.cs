@@ -18,6 +18,12 @@ namespace System.Windows
         Right
     }
 
+    public enum Visibility
+    {
+        Visible,
+        Collapsed
+    }
+
     public struct Point
     {
         public Point(double x, double y)
@@ -41,6 +47,7 @@ namespace System.Windows
         public Transform RenderTransform { get; set; }
         public Point RenderTransformOrigin { get; set; }
         public double Opacity { get; set; } = 1.0;
+        public Visibility Visibility { get; set; } = Visibility.Visible;
 
         /// <summary>The panel whose Children hold this element, or null.</summary>
         internal UIElement ParentElement { get; set; }

@@ -92,7 +92,7 @@ namespace StickRun.Tests
                 GameObject fighter = m_game.player(0).getControllingObject();
                 Vector3 home = position(fighter);
                 ComponentHealth health = (ComponentHealth)fighter.getComponent("health");
-                health.setHealth(60);
+                fighter.sendMessage(new MessageDamage(health.getHealth() - 60, null));
                 fighter.sendMessage(new MessageTeleport(spot, 0));
                 m_game.step(0.1);
                 Assert.True(item.isMarkedForDelete());
@@ -100,6 +100,9 @@ namespace StickRun.Tests
                 if (item.getTypeName() == "pickup_health")
                 {
                     Assert.Equal(100, health.getHealth());
+                    m_game.step(FixedStepGame.Dt);
+                    Assert.Contains(m_game.Page.LayoutRoot.Children, e => e is System.Windows.Shapes.Rectangle bar && bar.Height == 10
+                        && ((System.Windows.Media.SolidColorBrush)bar.Fill).Color.Equals(m_game.player(0).getColor()) && bar.Width == health.getHealth());
                     healed = true;
                 }
                 else

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -111,14 +112,25 @@ namespace StickRun.Tests
             m_game.step(0.2);
             Assert.Same(standing, physics.getBody());
 
+            // Only the held gun's lines are shown.
             ComponentWeaponSelect weapons = (ComponentWeaponSelect)fighter.getComponent("weapon_select");
+            Animator animator = (Animator)typeof(ComponentAnimate).GetField("m_animationState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fighter.getComponent("animate_character"));
+            Func<string, string> shown = part => string.Join(",", animator.getCurrentState(part).m_lineList.Select(l => l.Visibility).Distinct());
             m_game.press(Key.W);
             Assert.Equal("assault_rifle", weapons.getCurrentWeaponName());
+            Assert.Equal("Visible", shown("gun_rifle"));
+            Assert.Equal("Collapsed", shown("gun_rocket"));
             weapons.getWeaponList()[1].setPickedUp();
             m_game.press(Key.Up);
             Assert.Equal("rocket_launcher", weapons.getCurrentWeaponName());
+            m_game.step(2 * FixedStepGame.Dt);
+            Assert.Equal("Collapsed", shown("gun_rifle"));
+            Assert.Equal("Visible", shown("gun_rocket"));
             m_game.press(Key.W);
             Assert.Equal("assault_rifle", weapons.getCurrentWeaponName());
+            m_game.step(2 * FixedStepGame.Dt);
+            Assert.Equal("Visible", shown("gun_rifle"));
+            Assert.Equal("Collapsed", shown("gun_rocket"));
 
             // Aim at a point on screen beside the fighter, away from the nearest other fighter, and fire.
             Vector2 at = position(fighter);
