@@ -36,17 +36,12 @@ namespace StickRun
             if (msg is MessageDamage && !m_dead)
             {
                 MessageDamage damage = (MessageDamage)msg;
-                m_health -= damage.getDamage();
-
-                ComponentHumanPlayer controller = getControllingPlayer();
-                if (controller != null)
-                {
-                    controller.setHumanoidHealth(m_health);
-                }
+                setHealth(m_health - damage.getDamage());
 
                 if (m_health <= 0.0f)
                 {
                     m_dead = true;
+                    ComponentHumanPlayer controller = getControllingPlayer();
                     if (controller != null)
                     {
                         controller.setKilled(2.0f);
