@@ -44,43 +44,37 @@ namespace StickRun
                 mediaElement.SetSource(new WaveMSS.WaveMediaStreamSource(AudioStreamInfo.Stream)); // use SetSource for silverlight
                 mediaElement.BufferingTime=new System.TimeSpan(0,0,0,0,50);
                 mediaElement.Play();
-                mediaElement.CurrentStateChanged+=new RoutedEventHandler(Audio_CurrentStateChanged);
+                mediaElement.MediaEnded+=new RoutedEventHandler(Audio_CurrentStateChanged);
                 // The element must be in the visual tree to play; the handler below removes it
-                // again.
+                // again once the effect has ended.
                 m_gameResource.getCanvas().Children.Add(mediaElement);
         }
 
         /// <summary>
-        /// Restarts playback whenever the element reports Playing, which keeps the music looping.
+        /// Restarts playback when the track has ended, which keeps the music looping.
         /// </summary>
         public static void Audio_CurrentStateChangedLoop(object sender, RoutedEventArgs e)
         {
             if (sender is MediaElement)
             {
                 MediaElement me = (sender as MediaElement);
-                if (me.CurrentState == System.Windows.Media.MediaElementState.Playing)
-                {
-                    me.Stop();
-                    me.Position = TimeSpan.Zero;
-                    me.Play();
-                }
+                me.Stop();
+                me.Position = TimeSpan.Zero;
+                me.Play();
             }
         }
 
         /// <summary>
-        /// Detaches and removes a one-shot element once it reaches Playing, so effects do not pile
-        /// up on the canvas.
+        /// Detaches and removes a one-shot element once it has ended, so effects do not pile up on
+        /// the canvas.
         /// </summary>
         public static void Audio_CurrentStateChanged(object sender, RoutedEventArgs e)
         {
             if (sender is MediaElement)
             {
                 MediaElement me = (sender as MediaElement);
-                if(me.CurrentState == System.Windows.Media.MediaElementState.Playing)
-                {
-                    me.CurrentStateChanged -= Audio_CurrentStateChanged;
-                    m_gameResource.getCanvas().Children.Remove(me);
-                }
+                me.MediaEnded -= Audio_CurrentStateChanged;
+                m_gameResource.getCanvas().Children.Remove(me);
             }
         }
 
@@ -102,7 +96,7 @@ namespace StickRun
             m_musicElement.Source = new Uri(st, UriKind.Absolute);
             m_musicElement.BufferingTime = new System.TimeSpan(0, 0, 0, 0, 50);
             m_musicElement.Play();
-            m_musicElement.CurrentStateChanged += new RoutedEventHandler(Audio_CurrentStateChangedLoop);
+            m_musicElement.MediaEnded += new RoutedEventHandler(Audio_CurrentStateChangedLoop);
             m_gameResource.getCanvas().Children.Add(m_musicElement);
         }
 

@@ -66,6 +66,8 @@ namespace StickRun
                 finalMatrix = m_positionComponent.getMatrix() * Matrix.CreateTranslation(pos);
             else
                 finalMatrix = Matrix.CreateScale(-1.0f, 1.0f, 1.0f) * m_positionComponent.getMatrix() * Matrix.CreateTranslation(pos);
+            if (m_scale.HasValue)
+                finalMatrix = m_scale.Value * finalMatrix;
             System.Windows.Media.Color c = System.Windows.Media.Colors.White;
             if (m_colorComponent != null)
                 c = m_colorComponent.getColor();
@@ -140,6 +142,8 @@ namespace StickRun
                 finalMatrix = m_positionComponent.getMatrix() * Matrix.CreateTranslation(pos) * c.get();
             else
                 finalMatrix = Matrix.CreateScale(-1.0f, 1.0f, 1.0f) * m_positionComponent.getMatrix() * Matrix.CreateTranslation(pos) * c.get();
+            if (m_scale.HasValue)
+                finalMatrix = m_scale.Value * finalMatrix;
             System.Windows.Media.Color color = System.Windows.Media.Colors.White;
             if (m_colorComponent != null)
                 color = m_colorComponent.getColor();

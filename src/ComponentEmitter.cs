@@ -120,9 +120,9 @@ namespace StickRun
         {
             getGameResource().getUpdateManager().removeUpdatable(this);
 
-            // A burst equal to per_second is emitted once on removal, for example 30 particles
-            // when per_second is 30.
-            if (m_onDestroy)
+            // A burst equal to per_second is emitted once on removal or deactivation, for example
+            // 30 particles when per_second is 30.
+            if (m_onDestroy && m_active)
             {
                 m_amt = m_particlesPerSecond;
 
@@ -215,14 +215,12 @@ namespace StickRun
         {
             if (msg is MessageDeactivate)
             {
-                // The on_destroy burst is sent here before the active check and again from
-                // unregisterAll, so deactivating an active on_destroy emitter emits twice.
-                if (m_onDestroy)
-                    emit(m_particlesPerSecond);
                 if (m_active == false)
                     return;
-                m_active = false;
+                // unregisterAll sends the on_destroy burst while the emitter is still active, so a
+                // later removal does not send it again.
                 unregisterAll();
+                m_active = false;
             }
             if (msg is MessageActivate)
             {

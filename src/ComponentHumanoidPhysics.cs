@@ -385,7 +385,7 @@ namespace StickRun
                 }
                 else
                 {
-                    if(m_timeInAir > 0.25 || velocity.Y < 0) //0.25 is a hack. Without the delay the character slides on the ground
+                    if(m_timeInAir > 0.25 || m_body.GetLinearVelocity().Y < 0) //0.25 is a hack. Without the delay the character slides on the ground
                         m_animation.setAnimation("jump");
                 }
                 

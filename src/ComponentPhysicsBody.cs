@@ -329,6 +329,7 @@ namespace StickRun
         if ( !getGameResource().getPhysicsManager().getWorld().IsLocked )
         {
           m_body.SetTransform( m_telePos, m_teleAng );
+          m_teleported = false;
         }
       }
       if ( msg is MessageReset )

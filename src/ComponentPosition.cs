@@ -39,6 +39,7 @@ namespace StickRun
                 m_primary=node.getNode("primary").getValueB();
 
             m_lockPos = m_position;
+            m_lockRot = m_rotation;
 
             if (node.getNode("cx") != null)
             {

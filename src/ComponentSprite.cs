@@ -38,6 +38,7 @@ namespace StickRun
             BitmapImage bitmap = new BitmapImage();
             System.Windows.Resources.StreamResourceInfo info = System.Windows.Application.GetResourceStream(new System.Uri(texName,System.UriKind.Relative));
             bitmap.SetSource(info.Stream);
+            info.Stream.Close();
 
             var brush = new ImageBrush { ImageSource = bitmap, Stretch = Stretch.Fill };
 
@@ -48,9 +49,8 @@ namespace StickRun
             m_texture.Height = m_size.Y * 2.0f;
             m_texture.Fill = brush;
 
-            // RenderTransformOrigin is relative to the element's size, so these values are taken
-            // as fractions of the rectangle.
-            m_texture.RenderTransformOrigin = new System.Windows.Point(m_size.X / 2.0f, m_size.Y / 2.0f);
+            // RenderTransformOrigin is relative to the element's size, so the centre is 0.5, 0.5.
+            m_texture.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
 
         }
         public void setSprite(string filename)

@@ -24,6 +24,7 @@ namespace StickRun
             // The texture path is resolved as a relative resource packaged with the application.
             System.Windows.Resources.StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri(texture, UriKind.Relative));
             bitmap.SetSource(info.Stream);
+            info.Stream.Close();
 
             var brush = new ImageBrush { ImageSource = bitmap, Stretch = Stretch.Fill };
 

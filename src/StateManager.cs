@@ -34,6 +34,7 @@ namespace StickRun
 
             // Throws if no state matched, because m_currentState is still null.
             m_currentState.enter();
+            m_ready = true;
         }
 
         public void draw()

@@ -33,6 +33,8 @@ namespace StickRun
         public void clear()
         {
             m_updateList.Clear();
+            m_addList.Clear();
+            m_removeList.Clear();
         }
 
         public void update(double dt)

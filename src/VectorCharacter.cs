@@ -20,10 +20,10 @@ namespace StickRun
             {
                 m_enableByDefault = node.getNode("enabled").getValueB();
             }
-            // Translation comes before rotation in XNA row-vector order, so the shape rotates
+            // Rotation comes before translation in XNA row-vector order, so the shape rotates
             // about its own origin first and is then moved; r is in degrees.
-            m_transform = Microsoft.Xna.Framework.Matrix.CreateTranslation(node.getVector()) * Microsoft.Xna.Framework.Matrix.CreateRotationZ(
-                Microsoft.Xna.Framework.MathHelper.ToRadians(node.getNode("r").getValueF()));
+            m_transform = Microsoft.Xna.Framework.Matrix.CreateRotationZ(
+                Microsoft.Xna.Framework.MathHelper.ToRadians(node.getNode("r").getValueF())) * Microsoft.Xna.Framework.Matrix.CreateTranslation(node.getVector());
             m_shape = new LineShape(resource, node);
             int nodeCount = node.getNodeCount();
             for (int i = 0; i < nodeCount; i++)

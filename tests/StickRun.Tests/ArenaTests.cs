@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Controls;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -89,6 +90,10 @@ namespace StickRun.Tests
             {
                 GameObject item = pickup();
                 Assert.NotNull(item);
+                // Its picture turns about its centre.
+                System.Windows.Shapes.Rectangle picture = (System.Windows.Shapes.Rectangle)typeof(ComponentSprite)
+                    .GetField("m_texture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item.getComponent("sprite"));
+                Assert.Equal(new System.Windows.Point(0.5, 0.5), picture.RenderTransformOrigin);
                 GameObject fighter = m_game.player(0).getControllingObject();
                 Vector3 home = position(fighter);
                 ComponentHealth health = (ComponentHealth)fighter.getComponent("health");
@@ -122,6 +127,23 @@ namespace StickRun.Tests
                 Assert.NotNull(pickup());
             }
             Assert.True(healed && unlocked);
+        }
+
+        [Fact]
+        public void AComputerPlayerWithoutAShotgunHeadsForAShotgunPickup()
+        {
+            m_game.startLevel(195);
+            holdComputerPlayers();
+            GameObject fighter = m_game.player(1).getControllingObject();
+            ComponentHumanAI ai = (ComponentHumanAI)fighter.getComponent("human_ai");
+            ((ComponentHealth)fighter.getComponent("health")).setHealth(100);
+            GameObject shotgun = objects().addObject("objects/p_shotgun.object");
+            shotgun.sendMessage(new MessageTeleport(position(fighter) - new Vector3(Math.Sign(position(fighter).X) * 1.8f, 0, 0), 0));
+            // Woken as a new one, it picks its target on its next update.
+            typeof(ComponentHumanAI).GetField("m_aiFrame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, null);
+            ai.setActive(true, 1);
+            m_game.step(FixedStepGame.Dt);
+            Assert.Same(shotgun, typeof(ComponentHumanAI).GetField("m_target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai));
         }
 
         [Fact]

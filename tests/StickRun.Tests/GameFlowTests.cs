@@ -182,6 +182,13 @@ namespace StickRun.Tests
             Assert.Contains("SFX: On", m_game.texts());
             m_game.Resource.getAudioManager().playCue("data/rifle.wav");
             Assert.Equal(new[] { "data/rifle.wav" }, MediaElement.TakePlayed());
+            // The cue stays in the tree while it plays and leaves it once it has ended.
+            MediaElement cue = m_game.Page.LayoutRoot.Children.OfType<MediaElement>().Last();
+            m_game.step(FixedStepGame.Dt);
+            Assert.Equal(MediaElementState.Playing, cue.CurrentState);
+            Assert.Contains(cue, m_game.Page.LayoutRoot.Children);
+            m_game.step(FixedStepGame.Dt);
+            Assert.DoesNotContain(cue, m_game.Page.LayoutRoot.Children);
 
             m_game.click(400, 265);
             Assert.Equal("view_controls_pause", m_game.state());

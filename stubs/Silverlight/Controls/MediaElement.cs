@@ -1,5 +1,6 @@
 // Plain stand-in for the Silverlight runtime API: System.Windows.Controls.MediaElement. There is no
-// sound device: nothing is fetched or decoded, and Play and Stop only change the state.
+// sound device: nothing is fetched or decoded, and Play and Stop only change the state. A stream
+// source (a sound effect) ends as soon as it has been reported playing; a fetched one never ends.
 using System.Collections.Generic;
 using System.Windows.Media;
 
@@ -18,6 +19,9 @@ namespace System.Windows.Controls
         /// pending, and it happens only if the state differs from the one last reported.
         /// </summary>
         public event RoutedEventHandler CurrentStateChanged;
+
+        /// <summary>Raised through the dispatcher after a stream source has been reported playing.</summary>
+        public event RoutedEventHandler MediaEnded;
 
         public Uri Source { get; set; }
         public TimeSpan BufferingTime { get; set; }
@@ -76,6 +80,18 @@ namespace System.Windows.Controls
             {
                 m_reportedState = CurrentState;
                 CurrentStateChanged?.Invoke(this, new RoutedEventArgs());
+                if (CurrentState == MediaElementState.Playing && m_streamSource != null)
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(end);
+                }
+            }
+        }
+
+        void end()
+        {
+            if (CurrentState == MediaElementState.Playing)
+            {
+                MediaEnded?.Invoke(this, new RoutedEventArgs());
             }
         }
     }
