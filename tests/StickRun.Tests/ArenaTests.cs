@@ -91,8 +91,7 @@ namespace StickRun.Tests
                 GameObject item = pickup();
                 Assert.NotNull(item);
                 // Its picture turns about its centre.
-                System.Windows.Shapes.Rectangle picture = (System.Windows.Shapes.Rectangle)typeof(ComponentSprite)
-                    .GetField("m_texture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item.getComponent("sprite"));
+                System.Windows.Shapes.Rectangle picture = (System.Windows.Shapes.Rectangle)FixedStepGame.field(item.getComponent("sprite"), "m_texture");
                 Assert.Equal(new System.Windows.Point(0.5, 0.5), picture.RenderTransformOrigin);
                 GameObject fighter = m_game.player(0).getControllingObject();
                 Vector3 home = position(fighter);
@@ -143,7 +142,7 @@ namespace StickRun.Tests
             typeof(ComponentHumanAI).GetField("m_aiFrame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, null);
             ai.setActive(true, 1);
             m_game.step(FixedStepGame.Dt);
-            Assert.Same(shotgun, typeof(ComponentHumanAI).GetField("m_target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai));
+            Assert.Same(shotgun, FixedStepGame.field(ai, "m_target"));
         }
 
         [Fact]

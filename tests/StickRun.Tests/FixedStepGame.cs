@@ -107,7 +107,8 @@ namespace StickRun.Tests
             return texts;
         }
 
-        static object field(object owner, string name)
+        /// <summary>A private field of the game's own object, read as the tests need it.</summary>
+        internal static object field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }

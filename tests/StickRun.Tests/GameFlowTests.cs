@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -114,7 +113,7 @@ namespace StickRun.Tests
 
             // Only the held gun's lines are shown.
             ComponentWeaponSelect weapons = (ComponentWeaponSelect)fighter.getComponent("weapon_select");
-            Animator animator = (Animator)typeof(ComponentAnimate).GetField("m_animationState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fighter.getComponent("animate_character"));
+            Animator animator = (Animator)FixedStepGame.field(fighter.getComponent("animate_character"), "m_animationState");
             Func<string, string> shown = part => string.Join(",", animator.getCurrentState(part).m_lineList.Select(l => l.Visibility).Distinct());
             m_game.press(Key.W);
             Assert.Equal("assault_rifle", weapons.getCurrentWeaponName());

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Linq;
@@ -55,8 +54,7 @@ namespace StickRun.Tests
             m_game.step(FixedStepGame.Dt);
             Func<GameObject, string, Vector2[]> ends = (gameObject, name) =>
             {
-                Animator animator = (Animator)typeof(ComponentAnimate).GetField("m_animationState", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .GetValue(gameObject.getComponent("animate_character"));
+                Animator animator = (Animator)FixedStepGame.field(gameObject.getComponent("animate_character"), "m_animationState");
                 Line line = animator.getCurrentState(name).m_lineList.Single();
                 System.Windows.Media.Matrix m = ((MatrixTransform)line.RenderTransform).Matrix;
                 return new[] { new Vector2((float)line.X1, (float)line.Y1), new Vector2((float)line.X2, (float)line.Y2) }.Select(p => new Vector2(
