@@ -1,195 +1,299 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
+
+using Microsoft.Xna.Framework;
+
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using System.Windows;
+using System.Windows.Media;
+
+using Matrix = Microsoft.Xna.Framework.Matrix;
 
 namespace StickRun
 {
     /// <summary>
-    /// One drawable part of a character, with its base transform and named animations.
+    /// Links a named point on one part to a named point on another; drawn as a line and turned into
+    /// a particle on break-up.
     /// </summary>
-    class AnimateShape
+    class Join
     {
-        public Microsoft.Xna.Framework.Matrix m_transform = Microsoft.Xna.Framework.Matrix.Identity;
-        public LineShape m_shape;
-        Dictionary<String, Animation> m_animations = new Dictionary<string, Animation>();
-        bool m_enableByDefault = true;
+        public AnimateShape m_shape1;
+        public string m_shape1Name;
+        public AnimateShape m_shape2;
+        public string m_shape2Name;
 
-        public AnimateShape(GameResource resource, DataNode node)
+        public string m_vert1;
+        public string m_vert2;
+    }
+
+    class VectorCharacter
+    {
+        public enum Corners
         {
-            if (node.getNode("enabled") != null)
+            MinCorner,
+            MaxCorner
+        }
+
+        GameResource m_resource;
+        Dictionary<string, AnimateShape> m_shapes = new Dictionary<string, AnimateShape>();
+        List<Join> m_joinLists = new List<Join>();
+
+        /// <summary>
+        /// Child order matters: a join looks up its parts when read, so every part it names must
+        /// appear earlier in the node, or the lookup throws.
+        /// </summary>
+        public VectorCharacter(GameResource resource, DataNode node)
+        {
+            m_resource = resource;
+
+            int count = node.getNodeCount();
+            for (int i = 0; i < count; i++)
             {
-                m_enableByDefault = node.getNode("enabled").getValueB();
-            }
-            // Rotation comes before translation in XNA row-vector order, so the shape rotates
-            // about its own origin first and is then moved; r is in degrees.
-            m_transform = Microsoft.Xna.Framework.Matrix.CreateRotationZ(
-                Microsoft.Xna.Framework.MathHelper.ToRadians(node.getNode("r").getValueF())) * Microsoft.Xna.Framework.Matrix.CreateTranslation(node.getVector());
-            m_shape = new LineShape(resource, node);
-            int nodeCount = node.getNodeCount();
-            for (int i = 0; i < nodeCount; i++)
-            {
-                if (node.getNode(i).getName() == "animation")
+                DataNode childNode = node.getNode(i);
+
+                if (childNode.getName() == "part")
+                {   
+                    AnimateShape shape = new AnimateShape(m_resource, childNode);
+                    // A later part with the same name replaces the earlier one.
+                    m_shapes[childNode.getNode("name").getValue()] = shape;
+                }
+
+                if (childNode.getName() == "join")
                 {
-                    // A later animation with the same name replaces an earlier one.
-                    m_animations[node.getNode(i).getNode("name").getValue()] = new Animation(node.getNode(i));
+                    Join join = new Join();
+
+                    join.m_shape1Name = childNode.getNode("part1").getValue();
+                    join.m_shape1 = m_shapes[join.m_shape1Name];
+
+                    join.m_shape2Name = childNode.getNode("part2").getValue();
+                    join.m_shape2 = m_shapes[join.m_shape2Name];
+
+                    join.m_vert1 = childNode.getNode("vert1").getValue();
+                    join.m_vert2 = childNode.getNode("vert2").getValue();
+
+                    m_joinLists.Add(join);
                 }
             }
         }
 
-        public bool isEnabledByDefault()
+        public AnimateShape getShape(string key)
         {
-            return m_enableByDefault;
-        }
-
-        public Animation getAnimation(String name)
-        {
-            if (m_animations.Keys.Contains(name))
-            {
-                return m_animations[name];
-            }
-            // Null when the animation name is unknown, so callers must check.
-            return null;
-        }
-
-        public Microsoft.Xna.Framework.Vector3 getCorner(VectorCharacter.Corners whichCorner)
-        {
-            return m_shape.getCorner(whichCorner, m_transform);
-        }
-    }
-
-    /// <summary>
-    /// One keyframe holding a position, a rotation in degrees per axis and a visibility flag.
-    /// </summary>
-    class Frame
-    {
-        public Frame(DataNode node)
-        {
-            m_position = node.getVector();
-            m_rotation = node.getVector("rx", "ry", "rz");
-            m_enabled = true;
-            if (node.getNode("enabled") != null)
-            {
-                m_enabled = node.getNode("enabled").getValueB();
-            }
-        }
-
-        public Frame()
-        {
-            m_rotation = m_position = Microsoft.Xna.Framework.Vector3.Zero;
-            m_enabled = true;
-        }
-
-        public Frame(Microsoft.Xna.Framework.Vector3 pos, Microsoft.Xna.Framework.Vector3 rot)
-        {
-            m_position = pos;
-            m_rotation = rot;
-            m_enabled = true;
-        }
-
-        public Frame(Microsoft.Xna.Framework.Vector3 pos, Microsoft.Xna.Framework.Vector3 rot, bool enabled)
-        {
-            m_position = pos;
-            m_rotation = rot;
-            m_enabled = enabled;
-        }
-
-        public Microsoft.Xna.Framework.Vector3 getRotation()
-        {
-            return m_rotation;
-        }
-
-        public Microsoft.Xna.Framework.Vector3 getPosition()
-        {
-            return m_position;
-        }
-
-        public bool isEnabled()
-        {
-            return m_enabled;
+            return m_shapes[key];
         }
 
         /// <summary>
-        /// Position and rotation are blended linearly; with interp 0.25, 0 and 40 give 10. Rotation
-        /// is blended per component with no wrapping, so 350 to 10 passes through 180.
+        /// Combines per-part corners into one box. With no parts, returns the zero vector.
         /// </summary>
-        public static Frame interpolateFrames(Frame a, Frame b, float interp)
+        public Vector3 getCorner(Corners whichCorner)
         {
-            Microsoft.Xna.Framework.Vector3 p = a.getPosition() * (1.0f - interp) + b.getPosition() * (interp);
-            Microsoft.Xna.Framework.Vector3 r = a.getRotation() * (1.0f - interp) + b.getRotation() * (interp);
-            bool en = a.isEnabled();
-            // Visibility does not blend, so it switches to frame b's state past the halfway point.
-            if (interp > 0.5)
-            {
-                en = b.isEnabled();
-            }
-            return new Frame(p, r, en);
-        }
+            Vector3 cornerBest = Vector3.Zero;
 
-        public Microsoft.Xna.Framework.Matrix getTransform()
-        {
-            // Only the Z rotation is used; X and Y rotation are stored but ignored here.
-            return Microsoft.Xna.Framework.Matrix.CreateRotationZ(Microsoft.Xna.Framework.MathHelper.ToRadians(m_rotation.Z)) * Microsoft.Xna.Framework.Matrix.CreateTranslation(m_position);
-        }
-        Microsoft.Xna.Framework.Vector3 m_position;
-        Microsoft.Xna.Framework.Vector3 m_rotation;
-        bool m_enabled = true;
-    }
+            int count = 0;
 
-    /// <summary>
-    /// A keyframe list read from data; speed, reverse and loop nodes are required, speed_link is
-    /// optional.
-    /// </summary>
-    class Animation
-    {
-        public Animation(DataNode node)
-        {
-            m_speed = node.getNode("speed").getValueF();
-            // Flags count as set only when the value is exactly 1.
-            m_canReverse = (node.getNode("reverse").getValueI() == 1);
-            m_loop = (node.getNode("loop").getValueI() == 1);
-            m_speedLinked = false;
-            if (node.getNode("speed_link") != null)
+            foreach (AnimateShape shape in m_shapes.Values)
             {
-                if (node.getNode("speed_link").getValueI() == 1)
+                Vector3 cornerShape = shape.getCorner(whichCorner);
+
+                // Seeds from the first shape so the result is never biased toward zero; e.g. all X
+                // in 3..5 gives min X 3, not 0.
+                if (count == 0)
                 {
-                    m_speedLinked = true;
+                    cornerBest = cornerShape;
+                }
+
+                count++;
+
+                if (whichCorner == Corners.MinCorner)
+                {
+                    if (cornerShape.X < cornerBest.X)
+                    {
+                        cornerBest.X = cornerShape.X;
+                    }
+
+                    if (cornerShape.Y < cornerBest.Y)
+                    {
+                        cornerBest.Y = cornerShape.Y;
+                    }
+
+                    if (cornerShape.Z < cornerBest.Z)
+                    {
+                        cornerBest.Z = cornerShape.Z;
+                    }
+                }
+                else
+                {
+                    if (cornerShape.X > cornerBest.X)
+                    {
+                        cornerBest.X = cornerShape.X;
+                    }
+
+                    if (cornerShape.Y > cornerBest.Y)
+                    {
+                        cornerBest.Y = cornerShape.Y;
+                    }
+
+                    if (cornerShape.Z > cornerBest.Z)
+                    {
+                        cornerBest.Z = cornerShape.Z;
+                    }
                 }
             }
-            int nodeCount = node.getNodeCount();
-            for (int i = 0; i < nodeCount; i++)
+
+            return cornerBest;
+        }
+
+        /// <summary>
+        /// Turns every enabled, visible part into debris, then one particle per join, all placed in
+        /// world space by the given transform.
+        /// </summary>
+        public void breakWithAnimator(Matrix transform, Animator animator, Vector3 maxVel, float maxAngularVel, ComponentParticleManager cpm, System.Windows.Media.Color color)
+        {
+            foreach (string key in m_shapes.Keys)
             {
-                if (node.getNode(i).getName() == "frame")
-                    m_frameList.Add(new Frame(node.getNode(i)));
+                Frame f = animator.getCurrentState(key).m_currentFrame;
+
+                if (f.isEnabled() == true && animator.getCurrentState(key).m_enabled == true)
+                {
+                    // Frame rotation is in degrees; rotate first, then translate, so the part
+                    // turns about its own origin.
+                    Matrix mat = Matrix.CreateRotationZ(MathHelper.ToRadians(f.getRotation().Z)) * Matrix.CreateTranslation(f.getPosition());
+
+                    AnimateShape shape = m_shapes[key];
+
+                    // Order is frame pose, then the part's own transform, then the world
+                    // transform.
+                    shape.m_shape.breakUp(mat * shape.m_transform * transform, maxVel, maxAngularVel, cpm, color);
+                }
+            }
+
+            foreach (Join join in m_joinLists)
+            {
+                Frame f1 = animator.getCurrentState(join.m_shape1Name).m_currentFrame;
+                Frame f2 = animator.getCurrentState(join.m_shape2Name).m_currentFrame;
+
+                Matrix mat1 = Matrix.CreateRotationZ(MathHelper.ToRadians(f1.getRotation().Z)) * Matrix.CreateTranslation(f1.getPosition());
+                Matrix mat2 = Matrix.CreateRotationZ(MathHelper.ToRadians(f2.getRotation().Z)) * Matrix.CreateTranslation(f2.getPosition());
+
+                Vector3 pos1 = join.m_shape1.m_shape.getNamedPoint(join.m_vert1, mat1 * join.m_shape1.m_transform * transform);
+                Vector3 pos2 = join.m_shape2.m_shape.getNamedPoint(join.m_vert2, mat2 * join.m_shape2.m_transform * transform);
+
+                cpm.addParticle(new Vector3(pos1.X, pos1.Y, 0f), new Vector3(pos2.X, pos2.Y, 0f), 3f, 1f, cpm.getRandVelocity(maxVel), cpm.getRandAngularVelocity(maxAngularVel), color, null, Vector2.Zero, 0f);
             }
         }
 
-        public int getNumFrames()
+        public Vector3 getNamedPoint(string shape, string point)
         {
-            return m_frameList.Count;
+            return m_shapes[shape].m_shape.getNamedPoint(point);
         }
 
-        public Frame getFrame(int index)
+        /// <summary>
+        /// Joint lines are removed by index, so this must follow a render that added the same
+        /// number of joints in join order.
+        /// </summary>
+        public void unrenderWithAnimator(Animator animator, System.Windows.Controls.Canvas c)
         {
-            return m_frameList[index];
+            foreach (string key in m_shapes.Keys)
+            {
+                AnimationState state = animator.getCurrentState(key);
+
+                AnimateShape shape = m_shapes[key];
+                
+                state.removeFromCanvas(c);
+            }
+
+            int joinIndex = 0;
+            foreach (Join join in m_joinLists)
+            {
+                // Relies on the animator's joints being in the same order as the join list.
+                Line line = animator.getJoint(joinIndex);
+
+                c.Children.Remove(line);
+
+                joinIndex++;
+            }
         }
 
-        public bool looping()
-        {
-            return m_loop;
+        /// <summary>
+        /// Adds one new joint line per join each call; calling again without unrendering adds
+        /// duplicates.
+        /// </summary>
+        public void renderWithAnimator(Animator animator, System.Windows.Controls.Canvas c)
+        {   
+            foreach (string key in m_shapes.Keys)
+            {
+                AnimationState state = animator.getCurrentState(key);
+
+                AnimateShape shape = m_shapes[key];
+                shape.m_shape.render(state);
+                state.addToCanvas(c);
+            }
+
+            foreach (Join join in m_joinLists)
+            {
+                Line line = animator.addJoint();
+                
+                c.Children.Add(line);
+            }
         }
 
-        public float getSpeed()
+        /// <summary>
+        /// The world transform is applied to the lines as a render transform, so joint points are
+        /// computed without it.
+        /// </summary>
+        public void renderJoints(Matrix world, Animator animator, System.Windows.Media.Color col)
         {
-            return (float)m_speed;
+            MatrixTransform surfaceMatrix = new MatrixTransform();
+
+            System.Windows.Media.Matrix matrix = new System.Windows.Media.Matrix();
+            Microsoft.Xna.Framework.Matrix trans = world;
+            // Only the 2D part of the matrix is copied; Z and projection terms are dropped.
+            matrix.OffsetX = trans.Translation.X;
+            matrix.OffsetY = trans.Translation.Y;
+            matrix.M11 = trans.M11;
+            matrix.M12 = trans.M12;
+            matrix.M21 = trans.M21;
+            matrix.M22 = trans.M22;
+
+            surfaceMatrix.Matrix = matrix;
+
+            int joinIndex = 0;
+            foreach (Join join in m_joinLists)
+            {
+                Frame f1 = animator.getCurrentState(join.m_shape1Name).m_currentFrame;
+                Frame f2 = animator.getCurrentState(join.m_shape2Name).m_currentFrame;
+
+                Matrix mat1 = Matrix.CreateRotationZ(MathHelper.ToRadians(f1.getRotation().Z)) * Matrix.CreateTranslation(f1.getPosition());
+                Matrix mat2 = Matrix.CreateRotationZ(MathHelper.ToRadians(f2.getRotation().Z)) * Matrix.CreateTranslation(f2.getPosition());
+
+                Vector3 pos1 = join.m_shape1.m_shape.getNamedPoint(join.m_vert1, mat1 * join.m_shape1.m_transform);
+                Vector3 pos2 = join.m_shape2.m_shape.getNamedPoint(join.m_vert2, mat2 * join.m_shape2.m_transform);
+
+                // A joint is only updated when both ends have Z below 1; otherwise the line keeps
+                // its last position.
+                if (pos1.Z < 1.0f && pos2.Z < 1.0f)
+                {
+                    Line line = animator.getJoint(joinIndex);
+
+                    line.X1 = pos1.X;
+                    line.Y1 = pos1.Y;
+                    line.X2 = pos2.X;
+                    line.Y2 = pos2.Y;
+                    line.RenderTransform = surfaceMatrix;
+                    line.Stroke = new System.Windows.Media.SolidColorBrush(col);
+                }
+
+                joinIndex++;
+            }
         }
-        public bool speedLinked()
+
+        public Animation getAnimation(string part, string anim)
         {
-            return m_speedLinked;
+            return m_shapes[part].getAnimation(anim);
         }
-        bool m_canReverse;
-        bool m_loop;
-        double m_speed;
-        bool m_speedLinked;
-        List<Frame> m_frameList = new List<Frame>();
+
+        public Dictionary<string, AnimateShape>.KeyCollection getKeyNames()
+        {
+            return m_shapes.Keys;
+        }
     }
 }
