@@ -162,8 +162,8 @@ namespace StickRun
                 // then the world/camera matrix. Only the 2D affine terms are copied into the
                 // Silverlight matrix.
                 Matrix finalTransform = state.m_currentFrame.getTransform() * m_character.getShape(key).m_transform * world;
-                m.OffsetX = (double)(finalTransform.Translation.X);
-                m.OffsetY = (double)(finalTransform.Translation.Y);
+                m.OffsetX = finalTransform.Translation.X;
+                m.OffsetY = finalTransform.Translation.Y;
                 m.M11 = finalTransform.M11;
                 m.M12 = finalTransform.M12;
                 m.M21 = finalTransform.M21;
@@ -183,13 +183,13 @@ namespace StickRun
         /// </summary>
         public void update(double dt, Vector2 velocity)
         {
-            float speedDiff;
+            float speedScale;
             foreach (AnimationState state in m_currentState.Values)
             {
-                speedDiff = 1.0f;
+                speedScale = 1.0f;
                 if (state.m_currentAnim != null && state.m_currentAnim.speedLinked())
-                    speedDiff = velocity.X;
-                state.m_interp += state.m_speed * dt * speedDiff;
+                    speedScale = velocity.X;
+                state.m_interp += state.m_speed * dt * speedScale;
                 // Reversed playback: snap to the base frame and step one frame back. A non-looping
                 // animation stops at frame 0.
                 if (state.m_interp < 0.0)

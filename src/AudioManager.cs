@@ -17,7 +17,7 @@ namespace StickRun
         public static bool m_music = true;
 
         /// <summary>
-        /// Static because the static state-change handlers need the canvas to remove finished
+        /// Static because the static MediaEnded handlers need the canvas to remove finished
         /// elements.
         /// </summary>
         static GameResource m_gameResource;
@@ -44,7 +44,7 @@ namespace StickRun
                 mediaElement.SetSource(new WaveMSS.WaveMediaStreamSource(AudioStreamInfo.Stream)); // use SetSource for silverlight
                 mediaElement.BufferingTime=new System.TimeSpan(0,0,0,0,50);
                 mediaElement.Play();
-                mediaElement.MediaEnded+=new RoutedEventHandler(Audio_CurrentStateChanged);
+                mediaElement.MediaEnded+=new RoutedEventHandler(Audio_MediaEnded);
                 // The element must be in the visual tree to play; the handler below removes it
                 // again once the effect has ended.
                 m_gameResource.getCanvas().Children.Add(mediaElement);
@@ -53,7 +53,7 @@ namespace StickRun
         /// <summary>
         /// Restarts playback when the track has ended, which keeps the music looping.
         /// </summary>
-        public static void Audio_CurrentStateChangedLoop(object sender, RoutedEventArgs e)
+        public static void Audio_MediaEndedLoop(object sender, RoutedEventArgs e)
         {
             if (sender is MediaElement)
             {
@@ -68,12 +68,12 @@ namespace StickRun
         /// Detaches and removes a one-shot element once it has ended, so effects do not pile up on
         /// the canvas.
         /// </summary>
-        public static void Audio_CurrentStateChanged(object sender, RoutedEventArgs e)
+        public static void Audio_MediaEnded(object sender, RoutedEventArgs e)
         {
             if (sender is MediaElement)
             {
                 MediaElement me = (sender as MediaElement);
-                me.MediaEnded -= Audio_CurrentStateChanged;
+                me.MediaEnded -= Audio_MediaEnded;
                 m_gameResource.getCanvas().Children.Remove(me);
             }
         }
@@ -96,7 +96,7 @@ namespace StickRun
             m_musicElement.Source = new Uri(st, UriKind.Absolute);
             m_musicElement.BufferingTime = new System.TimeSpan(0, 0, 0, 0, 50);
             m_musicElement.Play();
-            m_musicElement.MediaEnded += new RoutedEventHandler(Audio_CurrentStateChangedLoop);
+            m_musicElement.MediaEnded += new RoutedEventHandler(Audio_MediaEndedLoop);
             m_gameResource.getCanvas().Children.Add(m_musicElement);
         }
 

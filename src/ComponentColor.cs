@@ -16,7 +16,7 @@ namespace StickRun
             DataNode pr = node.getNode(r);
             DataNode pg = node.getNode(g);
             DataNode pb = node.getNode(b);
-            byte q = 255;
+            byte alpha = 255;
             byte tr;
             if (pr == null)
                 tr = 255;
@@ -33,7 +33,7 @@ namespace StickRun
             else
                 tb = Convert.ToByte(pb.getValue());
 
-            return Color.FromArgb(q, tr, tg, tb);
+            return Color.FromArgb(alpha, tr, tg, tb);
         }
 
         public static Color getColor(DataNode node)

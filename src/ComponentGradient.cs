@@ -58,8 +58,8 @@ namespace StickRun
 
             Vector2 diff = m_gradientEnd - m_gradientStart;
 
-            // The given direction is scaled by a quarter around the centre (0.5, 0.5); e.g.
-            // (0,0)-(0,1) becomes start (0.5,0.375) and end (0.5,0.625).
+            // The given direction is scaled by half around the centre (0.5, 0.5); e.g.
+            // (0,0)-(0,1) becomes start (0.5,0.25) and end (0.5,0.75).
             diff /= 2;
 
             m_gradientStart = (new Vector2(0.5f, 0.5f)) - (diff * 0.5f);
@@ -169,14 +169,12 @@ namespace StickRun
 
         public void render(Camera c)
         {
-            GameResource gameResource = getGameResource();
-
             // Object rotation and scale, then translation to its position, then the camera matrix.
-            Matrix jMatrix = m_position.getMatrix() * Matrix.CreateTranslation(m_position.getPosition()) * c.get();
+            Matrix transform = m_position.getMatrix() * Matrix.CreateTranslation(m_position.getPosition()) * c.get();
 
             MatrixTransform mt = new MatrixTransform();
             // Only the 2D part of the XNA matrix is copied into the Silverlight transform.
-            mt.Matrix = new System.Windows.Media.Matrix { OffsetX = jMatrix.Translation.X, OffsetY = jMatrix.Translation.Y, M11 = jMatrix.M11, M12 = jMatrix.M12, M21 = jMatrix.M21, M22 = jMatrix.M22 };
+            mt.Matrix = new System.Windows.Media.Matrix { OffsetX = transform.Translation.X, OffsetY = transform.Translation.Y, M11 = transform.M11, M12 = transform.M12, M21 = transform.M21, M22 = transform.M22 };
 
             foreach (Polygon p in m_polyLines)
             {

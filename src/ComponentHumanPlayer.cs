@@ -55,7 +55,7 @@ namespace StickRun
         int m_shots;
         int m_hits;
         bool m_useRandom;
-        bool m_addedComponents = false;
+        bool m_addedGUI = false;
 
 		public override void	componentInitialise(string name, DataNode node, GameResource gameResource, GameObjectManager objectManager, GameObject gameObject)
 		{
@@ -134,7 +134,7 @@ namespace StickRun
 			m_hits++;
 		}
 
-		// Returns the accuracy (percentage of shots that hit)
+		// Returns the accuracy (fraction of shots that hit)
 		public float getAccuracy()
 		{
 			// Ratio 0 to 1, not a percentage: 3 hits from 4 shots gives 0.75. No shots gives 0
@@ -166,38 +166,38 @@ namespace StickRun
 			{
 				// A level spawn node tagged with this pad index, e.g. "player1", takes priority
 				// and is used up once.
-				GameObject ikPlayer = getObjectManager().getObjectByTypeAndTagName("node", "player" + m_padIndex);
+				GameObject spawnNode = getObjectManager().getObjectByTypeAndTagName("node", "player" + m_padIndex);
 
 				bool fromDMSpawn = false;
-				if (ikPlayer == null)
+				if (spawnNode == null)
 				{
 					if (getGameResource().getCurrentGameInfo().m_isVs)
 					{
-						// if ikPlayer is none, then we need to find a dm_spawn point
+						// if spawnNode is none, then we need to find a dm_spawn point
 						List<GameObject> spawns = getObjectManager().getObjectsByTypeAndTagName("node", "dm_spawn");
 						// The first deathmatch spawn uses the spawn indexed by pad so players
 						// start apart; later ones are random. There must be more dm_spawn nodes
 						// than the highest pad index.
 						if (m_useRandom)
-							ikPlayer = spawns[s_random.Next(0, spawns.Count)];
+							spawnNode = spawns[s_random.Next(0, spawns.Count)];
 						else
-							ikPlayer = spawns[m_padIndex];
+							spawnNode = spawns[m_padIndex];
 
 						fromDMSpawn = true;
 						m_useRandom = true;
 					}
 				}
 
-                if (ikPlayer != null)
+                if (spawnNode != null)
                 {
-                    ComponentPosition pos = (ComponentPosition)ikPlayer.getComponent("position");
+                    ComponentPosition pos = (ComponentPosition)spawnNode.getComponent("position");
                     m_lastKnownSafeGroundPosition = m_initialStartPos = m_lastKnownPosition = pos.getPosition();
-                    ComponentColor componentColor = (ComponentColor)ikPlayer.getComponent("color");
+                    ComponentColor componentColor = (ComponentColor)spawnNode.getComponent("color");
 
                     if (componentColor != null)
                         m_color = componentColor.getColor();
 
-					String wepString = ikPlayer.getStringValue("weapons", null);
+					String wepString = spawnNode.getStringValue("weapons", null);
 
 					if (wepString != null)
                         m_allowedWeapons = wepString.Split(new char[]{' '});
@@ -209,8 +209,8 @@ namespace StickRun
 				// is used only once.
 				if (!fromDMSpawn)
 				{
-					if (ikPlayer != null)
-						ikPlayer.markForDelete();
+					if (spawnNode != null)
+						spawnNode.markForDelete();
 				}
 
 				// The player object gets this pad's tag, teleports to the spawn and is asked to
@@ -306,8 +306,7 @@ namespace StickRun
 				// treats this player as its controller.
 				if (m_controllingObject != null)
 				{
-					MessageAbandonControl a = new MessageAbandonControl(this);
-					m_controllingObject.sendMessage(a);
+					m_controllingObject.sendMessage(new MessageAbandonControl(this));
 				}
 				
 				m_controllingObject = control.getControlledObject();
@@ -341,7 +340,6 @@ namespace StickRun
 			// position.
 			if (getGameResource().getCurrentGameInfo().m_isVs)
 			{
-				// if ikPlayer is none, then we need to find a dm_spawn point
 				List<GameObject> spawns = getObjectManager().getObjectsByTypeAndTagName("node", "dm_spawn");
 				int r = s_random.Next(0,spawns.Count);
 
@@ -404,8 +402,7 @@ namespace StickRun
 				Height = 14,
 			};
 
-			var backTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X - 2, Y = m_guiPos.Y - 2 };
-			back.RenderTransform = backTransform;
+			back.RenderTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X - 2, Y = m_guiPos.Y - 2 };
 
 			m_shapes["rect_outline"] = back;
 
@@ -416,11 +413,10 @@ namespace StickRun
 					Height = 10,
 				};
 
-			var líneaTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X, Y = m_guiPos.Y };
-			rect.RenderTransform = líneaTransform;
+			rect.RenderTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X, Y = m_guiPos.Y };
 			m_shapes["rect_fill"] = rect;
 
-			var texto = new System.Windows.Controls.TextBlock
+			var scoreText = new System.Windows.Controls.TextBlock
 			{
 				Foreground = new System.Windows.Media.SolidColorBrush(m_color),
 				FontFamily = new System.Windows.Media.FontFamily("Z_PERISCOPE.ttf#Z_Periscope"),
@@ -428,23 +424,18 @@ namespace StickRun
 				Text = "Score: 0"
 			};
 
-			var textoTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X, Y = m_guiPos.Y + 12 };
-			texto.RenderTransform = textoTransform;
-			m_shapes["score_text"] = texto;
+			scoreText.RenderTransform = new System.Windows.Media.TranslateTransform { X = m_guiPos.X, Y = m_guiPos.Y + 12 };
+			m_shapes["score_text"] = scoreText;
 
 			// Sprite keys must equal the names returned by getWeaponName, since render looks them
 			// up by that name.
-			var sprite = new Sprite(m_guiPos.X,m_guiPos.Y + 32,"data/assaultrifle.png",24,24,getGameResource());
-			m_sprites["assault_rifle"] = sprite;
+			m_sprites["assault_rifle"] = new Sprite(m_guiPos.X,m_guiPos.Y + 32,"data/assaultrifle.png",24,24,getGameResource());
 
-			var sprite2 = new Sprite(m_guiPos.X + 24, m_guiPos.Y + 32, "data/rocketlauncher.png", 24, 24, getGameResource());
-			m_sprites["rocket_launcher"] = sprite2;
+			m_sprites["rocket_launcher"] = new Sprite(m_guiPos.X + 24, m_guiPos.Y + 32, "data/rocketlauncher.png", 24, 24, getGameResource());
 
-			var sprite3 = new Sprite(m_guiPos.X + 48, m_guiPos.Y + 32, "data/grenadelauncher.png", 24, 24, getGameResource());
-			m_sprites["grenade_launcher"] = sprite3;
+			m_sprites["grenade_launcher"] = new Sprite(m_guiPos.X + 48, m_guiPos.Y + 32, "data/grenadelauncher.png", 24, 24, getGameResource());
 
-			var sprite4 = new Sprite(m_guiPos.X + 72, m_guiPos.Y + 32, "data/shotgun.png", 24, 24, getGameResource());
-			m_sprites["shotgun"] = sprite4;
+			m_sprites["shotgun"] = new Sprite(m_guiPos.X + 72, m_guiPos.Y + 32, "data/shotgun.png", 24, 24, getGameResource());
 
 			foreach (var item in m_shapes.Values)
 			{
@@ -477,9 +468,9 @@ namespace StickRun
 		public void		render(Camera c)
 		{
 			// The panel is built on the first render, not during initialise.
-			if (!m_addedComponents) {
+			if (!m_addedGUI) {
 				addGUI ();
-				m_addedComponents = true;
+				m_addedGUI = true;
 			}
 			
 			Vector2 drawPos = Vector2.Zero;
@@ -557,7 +548,7 @@ namespace StickRun
 								if (m_lastUsedWeaponIndex == i)
 									alpha = 1.00f;
 
-								m_sprites[launcher.getWeaponName()].setOpacity(alpha);
+								m_sprites[weaponName].setOpacity(alpha);
                                 i++;
 							}
 						}

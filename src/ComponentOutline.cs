@@ -127,16 +127,16 @@ namespace StickRun {
             {
                 renderClosedPath(points, m_colorComp.getColor());
             }
-            foreach (Polygon newLine in m_polyLines)
+            foreach (Polygon polygon in m_polyLines)
             {
-                getGameResource().getCanvas().Children.Add(newLine);
+                getGameResource().getCanvas().Children.Add(polygon);
             }
         }
 
         public override void unregisterAll() {
             getGameResource().getRenderScene().deregisterRenderable(this, 2);
-            foreach (Polygon newLine in m_polyLines) {
-                getGameResource().getCanvas().Children.Remove(newLine);
+            foreach (Polygon polygon in m_polyLines) {
+                getGameResource().getCanvas().Children.Remove(polygon);
             }
         }
 
@@ -148,10 +148,10 @@ namespace StickRun {
         {
             MatrixTransform m = new MatrixTransform();
             Microsoft.Xna.Framework.Matrix m2 = (m_position.getMatrix()) * Microsoft.Xna.Framework.Matrix.CreateTranslation(m_position.getPosition()) * c.get();
-            m.Matrix = new System.Windows.Media.Matrix() { OffsetX = (float)m2.Translation.X, OffsetY = m2.Translation.Y, M11 = m2.M11, M12 = m2.M12, M21 = m2.M21, M22 = m2.M22 };
-            foreach (Polygon newLine in m_polyLines)
+            m.Matrix = new System.Windows.Media.Matrix() { OffsetX = m2.Translation.X, OffsetY = m2.Translation.Y, M11 = m2.M11, M12 = m2.M12, M21 = m2.M21, M22 = m2.M22 };
+            foreach (Polygon polygon in m_polyLines)
             {
-                newLine.RenderTransform = m;
+                polygon.RenderTransform = m;
             }
         }
 

@@ -127,15 +127,15 @@ namespace StickRun
 
             Matrix xnaMatrix = c.get();
 
-            System.Windows.Media.Matrix Matrix = new System.Windows.Media.Matrix();
-            Matrix.OffsetX = (double)xnaMatrix.Translation.X;
-            Matrix.OffsetY = (double)xnaMatrix.Translation.Y;
-            Matrix.M11 = (double)xnaMatrix.M11;
-            Matrix.M12 = (double)xnaMatrix.M12;
-            Matrix.M21 = (double)xnaMatrix.M21;
-            Matrix.M22 = (double)xnaMatrix.M22;
+            System.Windows.Media.Matrix viewMatrix = new System.Windows.Media.Matrix();
+            viewMatrix.OffsetX = xnaMatrix.Translation.X;
+            viewMatrix.OffsetY = xnaMatrix.Translation.Y;
+            viewMatrix.M11 = xnaMatrix.M11;
+            viewMatrix.M12 = xnaMatrix.M12;
+            viewMatrix.M21 = xnaMatrix.M21;
+            viewMatrix.M22 = xnaMatrix.M22;
 
-            m.Matrix = Matrix;
+            m.Matrix = viewMatrix;
 
             foreach (Particle particle in m_particles)
             {

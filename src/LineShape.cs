@@ -125,8 +125,7 @@ namespace StickRun
 
         public Vector3 getNamedPoint(string point)
         {
-            Vector3 p = m_namedPoints[point];
-            return p;
+            return m_namedPoints[point];
         }
 
 		public void	breakUp(Matrix transform, Vector3 maxVel, float maxAngularVel, ComponentParticleManager cpm, System.Windows.Media.Color color)
@@ -192,35 +191,35 @@ namespace StickRun
 		/// Axis-aligned min or max corner of the transformed points. An empty point list throws on
 		/// m_points[0].
 		/// </summary>
-		public Vector3 getCorner(VectorCharacter.Corners whichCorner, Matrix translation)
+		public Vector3 getCorner(VectorCharacter.Corners whichCorner, Matrix transform)
 		{
-			Vector3 firstPoint = Vector3.Transform(m_points[0], translation);
+			Vector3 corner = Vector3.Transform(m_points[0], transform);
 			
 			foreach (Vector3 v in m_points)
 			{
-				Vector3 transformedPoint = Vector3.Transform(v,translation);
+				Vector3 transformedPoint = Vector3.Transform(v,transform);
 
 				if (whichCorner == VectorCharacter.Corners.MinCorner)
 				{
-					if (transformedPoint.X < firstPoint.X)
-						firstPoint.X = transformedPoint.X;
-					if (transformedPoint.Y < firstPoint.Y)
-						firstPoint.Y = transformedPoint.Y;
-					if (transformedPoint.Z < firstPoint.Z)
-						firstPoint.Z = transformedPoint.Z;
+					if (transformedPoint.X < corner.X)
+						corner.X = transformedPoint.X;
+					if (transformedPoint.Y < corner.Y)
+						corner.Y = transformedPoint.Y;
+					if (transformedPoint.Z < corner.Z)
+						corner.Z = transformedPoint.Z;
 				}
 				else
 				{
-					if (transformedPoint.X > firstPoint.X)
-						firstPoint.X = transformedPoint.X;
-					if (transformedPoint.Y > firstPoint.Y)
-						firstPoint.Y = transformedPoint.Y;
-					if (transformedPoint.Z > firstPoint.Z)
-						firstPoint.Z = transformedPoint.Z;
+					if (transformedPoint.X > corner.X)
+						corner.X = transformedPoint.X;
+					if (transformedPoint.Y > corner.Y)
+						corner.Y = transformedPoint.Y;
+					if (transformedPoint.Z > corner.Z)
+						corner.Z = transformedPoint.Z;
 				}
 			}
 
-			return firstPoint;
+			return corner;
 		}
 	}
 }

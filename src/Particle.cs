@@ -22,18 +22,18 @@ namespace StickRun
 
             m_position = posA;
 
-            Vector3 posC = posB - posA;
+            Vector3 segment = posB - posA;
 
-            m_length = posC.Length();
+            m_length = segment.Length();
 
             // A zero-length segment skips normalising (which would give NaN), and Atan2(0,0) gives
             // angle 0.
-            if (posC.Length() > 0.0f)
+            if (segment.Length() > 0.0f)
             {
-                posC.Normalize();
+                segment.Normalize();
             }
 
-            m_angle = (float)Math.Atan2(posC.Y, posC.X);
+            m_angle = (float)Math.Atan2(segment.Y, segment.X);
 
             m_life = life;
 
@@ -63,16 +63,16 @@ namespace StickRun
 
             m_position = posA;
 
-            Vector3 posC = posB - posA;
+            Vector3 segment = posB - posA;
 
-            m_length = posC.Length();
+            m_length = segment.Length();
 
-            if (posC.Length() > 0.0f)
+            if (segment.Length() > 0.0f)
             {
-                posC.Normalize();
+                segment.Normalize();
             }
 
-            m_angle = (float)Math.Atan2(posC.Y, posC.X);
+            m_angle = (float)Math.Atan2(segment.Y, segment.X);
 
             m_life = life;
 

@@ -10,7 +10,7 @@ namespace StickRun
   class RenderScene
   {
     /// <summary>
-    /// Indexes c and cc, so a pass camera index must be below this value.
+    /// Indexes m_cameras and cc, so a pass camera index must be below this value.
     /// </summary>
     public static int s_maxCameras = 2;
     public int m_currentPass;
@@ -18,7 +18,7 @@ namespace StickRun
 
     float m_dots;
     private List<RenderPass> m_renderList = new List<RenderPass>();
-    private Camera [] c= new Camera[s_maxCameras];
+    private Camera [] m_cameras= new Camera[s_maxCameras];
     private object m_mutex = new object();
     private object m_mutexPos = new object();
 
@@ -35,8 +35,8 @@ namespace StickRun
       m_renderList.Add( new RenderPass( "overlay", 1 ) );
 
       // Initialise the camera collection
-      c[0] = new Camera();
-      c[1] = new Camera();      
+      m_cameras[0] = new Camera();
+      m_cameras[1] = new Camera();      
     }
 
     private Camera [] cc= new Camera[s_maxCameras];
@@ -131,7 +131,7 @@ namespace StickRun
           {
             // Renderables must not register or deregister from inside render, because that changes
             // the list being enumerated.
-            part.render( c[r.m_cameraIndex] );
+            part.render( m_cameras[r.m_cameraIndex] );
           }
         }
       }
@@ -140,7 +140,7 @@ namespace StickRun
     public Camera getCamera()
     {
       // Always returns the first camera, not the overlay camera.
-      return c[0];
+      return m_cameras[0];
     }
 
     public enum SamplerModes

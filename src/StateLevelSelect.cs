@@ -15,7 +15,7 @@ namespace StickRun {
             m_about = new GameButton(gr, "X360 Demo", new Vector2(580,440));
             m_musicOnOff = new GameButton(gr, "Music: On", new Vector2(10, 300));
             m_soundOnOff = new GameButton(gr, "SFX: On", new Vector2(10, 340));
-            m_text = new TextBlock()
+            m_promoText = new TextBlock()
             {
                 Text = "Like this? Try 'Stick Unleashed'\r\non X360 Indie for co-op action with \r\nvehicles, level editor and more!",
                 Foreground = new SolidColorBrush(Colors.White),
@@ -25,7 +25,7 @@ namespace StickRun {
                 FontSize = 12,
                 RenderTransform = new TranslateTransform() { X = 0, Y = 375 }
             };
-            m_text2 = new TextBlock()
+            m_versionText = new TextBlock()
             {
                 Text = "BETA Version 1.0",
                 Foreground = new SolidColorBrush(Colors.White),
@@ -50,8 +50,8 @@ namespace StickRun {
             m_level1.add();
             m_logo.add();
             m_about.add();
-            m_gameResource.getCanvas().Children.Add(m_text);
-            m_gameResource.getCanvas().Children.Add(m_text2);
+            m_gameResource.getCanvas().Children.Add(m_promoText);
+            m_gameResource.getCanvas().Children.Add(m_versionText);
             // Clears any transition left from an earlier visit so the state does not leave
             // immediately.
             m_transition = null;
@@ -79,8 +79,8 @@ namespace StickRun {
             m_level0.remove();
             m_level1.remove();
             m_about.remove();
-            m_gameResource.getCanvas().Children.Remove(m_text);
-            m_gameResource.getCanvas().Children.Remove(m_text2);
+            m_gameResource.getCanvas().Children.Remove(m_promoText);
+            m_gameResource.getCanvas().Children.Remove(m_versionText);
             m_musicOnOff.remove();
             m_soundOnOff.remove();
         }
@@ -162,8 +162,8 @@ namespace StickRun {
         private GameButton m_about;
         private string m_transition;
         private Sprite m_logo;
-        private TextBlock m_text;
-        private TextBlock m_text2;
+        private TextBlock m_promoText;
+        private TextBlock m_versionText;
         private GameButton m_musicOnOff;
         private GameButton m_soundOnOff;
 

@@ -20,12 +20,12 @@ namespace StickRun
         GameButton m_cameraStyle;
         GameButton m_musicOnOff;
         GameButton m_soundOnOff;
-        GameButton m_levelSelect;
+        GameButton m_quitToMenu;
         GameButton m_viewControls;
         public StatePause(GameResource res)
         {
             m_gameResource = res;
-            m_levelSelect = new GameButton(res, "Quit to menu", new Vector2(300, 350));
+            m_quitToMenu = new GameButton(res, "Quit to menu", new Vector2(300, 350));
             m_resume = new GameButton(res, "Resume", new Vector2(300, 400));
             // Button positions are screen pixels; the camera button is only added in versus games.
             m_cameraStyle = new GameButton(res, "Camera: all", new Vector2(300, 100));
@@ -74,7 +74,7 @@ namespace StickRun
             m_soundOnOff.add();
 
             m_resume.add();
-            m_levelSelect.add();
+            m_quitToMenu.add();
             m_viewControls.add();
             // Stops physics, AI and object updates in GameResource.update while paused; exit sets
             // it back.
@@ -92,7 +92,7 @@ namespace StickRun
             m_resume.remove();
             m_musicOnOff.remove();
             m_soundOnOff.remove();
-            m_levelSelect.remove();
+            m_quitToMenu.remove();
             m_viewControls.remove();
             m_gameResource.getCurrentGameInfo().m_running = true;
         }
@@ -103,7 +103,7 @@ namespace StickRun
             m_cameraStyle.update();
             m_musicOnOff.update();
             m_soundOnOff.update();
-            m_levelSelect.update();
+            m_quitToMenu.update();
             m_viewControls.update();
 
             if (m_resume.getClicked())
@@ -156,7 +156,7 @@ namespace StickRun
                 }
             }
 
-            if (m_levelSelect.getClicked())
+            if (m_quitToMenu.getClicked())
             {
                 // The game is completed before moving to the scores screen.
                 m_gameResource.getCurrentGameInfo().complete();

@@ -43,7 +43,7 @@ namespace StickRun
         GameButton m_continue;
 
         List<GameComponent> m_compList;
-        Rectangle m_fader;
+        Rectangle m_backdrop;
 
 
         /// <summary>
@@ -75,15 +75,15 @@ namespace StickRun
             m_playerColors[2] = Color.FromArgb(0xff, 0xff, 0xff, 0x00);
             m_playerColors[3] = Color.FromArgb(0xff, 0x00, 0x00, 0xff);
 
-            m_fader = new Rectangle();
-            TranslateTransform fadetrans = new TranslateTransform();
-            fadetrans.X = 300;
-            fadetrans.Y = 100;
-            m_fader.RenderTransform = fadetrans;
-            m_fader.Width = 200;
-            m_fader.Height = 190;
-            m_fader.Fill = new SolidColorBrush(Colors.Black);
-            m_fader.Opacity = 0.5f;
+            m_backdrop = new Rectangle();
+            TranslateTransform backdropTransform = new TranslateTransform();
+            backdropTransform.X = 300;
+            backdropTransform.Y = 100;
+            m_backdrop.RenderTransform = backdropTransform;
+            m_backdrop.Width = 200;
+            m_backdrop.Height = 190;
+            m_backdrop.Fill = new SolidColorBrush(Colors.Black);
+            m_backdrop.Opacity = 0.5f;
 
             for (int n = 0; n < 4; n++)
             {
@@ -123,7 +123,7 @@ namespace StickRun
 
             for (int n = 0; n < 4; n++)
             {
-                // This assumes exactly four or more human players. Fewer would make the indexing
+                // This assumes at least four human players. Fewer would make the indexing
                 // fail.
                 ComponentHumanPlayer hp = (ComponentHumanPlayer)m_compList[n];
                 m_textBlocks[n].Text = m_rankStrings[n] + ": " + m_playerNames[hp.getPadIndex()] + " - " + hp.getScoreInt();
@@ -139,8 +139,8 @@ namespace StickRun
             }
 
             // The dim panel sits at z 2, behind the rank texts at z 3.
-            m_fader.SetValue(Canvas.ZIndexProperty, 2);
-            m_gameResource.getCanvas().Children.Add(m_fader);
+            m_backdrop.SetValue(Canvas.ZIndexProperty, 2);
+            m_gameResource.getCanvas().Children.Add(m_backdrop);
         }
 
         public override void exit()
@@ -149,7 +149,7 @@ namespace StickRun
             {
                 m_gameResource.getCanvas().Children.Remove(m_textBlocks[n]);
             }
-            m_gameResource.getCanvas().Children.Remove(m_fader);
+            m_gameResource.getCanvas().Children.Remove(m_backdrop);
             m_continue.remove();
         }
 

@@ -18,23 +18,23 @@ namespace StickRun
 
         GameButton m_continue;
 
-        TextBlock m_textBlockL;
+        TextBlock m_controlsText;
         
         public StateViewControls(string name, string next, GameResource gr)
         {
-            m_textBlockL = new TextBlock();
-            m_textBlockL.Text =
+            m_controlsText = new TextBlock();
+            m_controlsText.Text =
                 "Controls:\r\nA/D - left/right\r\nS - duck\r\nW - change weapon\r\n\r\nMouse - aim\r\nLeft mouse button - fire\r\n\r\nSpace - jump\r\n";
-            m_textBlockL.Foreground = new SolidColorBrush(Colors.White);
-            m_textBlockL.TextAlignment = TextAlignment.Center;
-            m_textBlockL.Width = 780;
-            m_textBlockL.FontFamily = new System.Windows.Media.FontFamily("Z_PERISCOPE.ttf#Z_Periscope");
-            m_textBlockL.FontSize = 12;
-            m_textBlockL.RenderTransform = new TranslateTransform
+            m_controlsText.Foreground = new SolidColorBrush(Colors.White);
+            m_controlsText.TextAlignment = TextAlignment.Center;
+            m_controlsText.Width = 780;
+            m_controlsText.FontFamily = new System.Windows.Media.FontFamily("Z_PERISCOPE.ttf#Z_Periscope");
+            m_controlsText.FontSize = 12;
+            m_controlsText.RenderTransform = new TranslateTransform
                                                {X = 20, Y = 100};
             // Z 5 places the text above the fader, which sits at z 4, so it stays readable when
             // the scene is dimmed.
-            m_textBlockL.SetValue(Canvas.ZIndexProperty, 5);
+            m_controlsText.SetValue(Canvas.ZIndexProperty, 5);
 
 
             m_gameResource = gr;
@@ -66,7 +66,7 @@ namespace StickRun
 
         public override void enter()
         {
-            m_gameResource.getCanvas().Children.Add(m_textBlockL);
+            m_gameResource.getCanvas().Children.Add(m_controlsText);
 
             // Dims the scene to half visibility behind the text.
             m_gameResource.getFader().setTarget(0.5f);
@@ -78,7 +78,7 @@ namespace StickRun
 
         public override void exit()
         {
-            m_gameResource.getCanvas().Children.Remove(m_textBlockL);
+            m_gameResource.getCanvas().Children.Remove(m_controlsText);
 
             m_continue.remove();
         }

@@ -36,7 +36,7 @@ namespace StickRun
 
         GameResource m_resource;
         Dictionary<string, AnimateShape> m_shapes = new Dictionary<string, AnimateShape>();
-        List<Join> m_joinLists = new List<Join>();
+        List<Join> m_joins = new List<Join>();
 
         /// <summary>
         /// Child order matters: a join looks up its parts when read, so every part it names must
@@ -71,7 +71,7 @@ namespace StickRun
                     join.m_vert1 = childNode.getNode("vert1").getValue();
                     join.m_vert2 = childNode.getNode("vert2").getValue();
 
-                    m_joinLists.Add(join);
+                    m_joins.Add(join);
                 }
             }
         }
@@ -166,7 +166,7 @@ namespace StickRun
                 }
             }
 
-            foreach (Join join in m_joinLists)
+            foreach (Join join in m_joins)
             {
                 Frame f1 = animator.getCurrentState(join.m_shape1Name).m_currentFrame;
                 Frame f2 = animator.getCurrentState(join.m_shape2Name).m_currentFrame;
@@ -202,7 +202,7 @@ namespace StickRun
             }
 
             int joinIndex = 0;
-            foreach (Join join in m_joinLists)
+            foreach (Join join in m_joins)
             {
                 // Relies on the animator's joints being in the same order as the join list.
                 Line line = animator.getJoint(joinIndex);
@@ -228,7 +228,7 @@ namespace StickRun
                 state.addToCanvas(c);
             }
 
-            foreach (Join join in m_joinLists)
+            foreach (Join join in m_joins)
             {
                 Line line = animator.addJoint();
                 
@@ -257,7 +257,7 @@ namespace StickRun
             surfaceMatrix.Matrix = matrix;
 
             int joinIndex = 0;
-            foreach (Join join in m_joinLists)
+            foreach (Join join in m_joins)
             {
                 Frame f1 = animator.getCurrentState(join.m_shape1Name).m_currentFrame;
                 Frame f2 = animator.getCurrentState(join.m_shape2Name).m_currentFrame;
