@@ -58,7 +58,7 @@ namespace StickRun.Host
             guard(Deployment.Current.Dispatcher.RunQueued);
         }
 
-        /// <summary>Runs one command line (see DESIGN.md's table); a bad line is reported on standard error.</summary>
+        /// <summary>Runs one command line (see README.md's table); a bad line is reported on standard error.</summary>
         public void Execute(string line)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

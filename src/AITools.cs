@@ -47,7 +47,7 @@ namespace StickRun {
         /// Returning 0 ends the ray cast at the first static body hit. Returning 1 ignores the
         /// fixture and continues, so dynamic bodies never block sight.
         /// </summary>
-        public float raycastCallback(Fixture f, Vector2 a, Vector2 b, float c)
+        public float raycastCallback(Fixture f, Vector2 point, Vector2 normal, float fraction)
         {
             //take first hit of a static object
            
@@ -78,16 +78,16 @@ namespace StickRun {
         /// keep it.
         /// </summary>
         public List<GameObject> findNetwork(Vector3 pos) {
-            m_gol.Clear();
+            m_visibleNodes.Clear();
             List<GameObject> aiNodes = ComponentAINode.getAll();
             foreach (GameObject g in aiNodes) { 
                 ComponentPosition c = (ComponentPosition)g.getComponent("position");
                 if (hasVisibility(c.getPosition(), pos))
                 {
-                    m_gol.Add(g);
+                    m_visibleNodes.Add(g);
                 }
             }
-            return m_gol;
+            return m_visibleNodes;
         }
 
 
@@ -222,7 +222,7 @@ namespace StickRun {
 
         private GameResource m_gameResource;
         private bool m_hitStatic;
-        private List<GameObject> m_gol = new List<GameObject>();
+        private List<GameObject> m_visibleNodes = new List<GameObject>();
         private int m_aiFrame ;
         private int m_currentFrame;
         private RayCastCallback m_raycastCallback;

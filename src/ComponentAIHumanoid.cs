@@ -27,12 +27,12 @@ namespace StickRun
         Vector3 m_startPos;
 
         bool m_hitStatic;
-        float m_dt;
+        float m_maintainDistTimer;
         float m_constraintWidth;
 
         float m_jumpTimer;
 
-        int m_myShare;
+        int m_aiFrame;
 
         ComponentPosition m_positionComp;
 
@@ -43,11 +43,11 @@ namespace StickRun
             m_awake = false;
  	        
             m_gunCenter = node.getVector();
-            m_dt = 4f;
+            m_maintainDistTimer = 4f;
             m_constraintWidth = node.getNode("use_width").getValueF();
             m_jumpTimer = m_random.Next(3, 10);
 
-            m_myShare = getGameResource().getAITools().getMyAIFrame();
+            m_aiFrame = getGameResource().getAITools().getMyAIFrame();
         }
 
         public override void unregisterAll()
@@ -71,7 +71,7 @@ namespace StickRun
             getGameResource().getUpdateManager().addUpdatable(this);
         }
 
-        public float raycastCallback(Fixture f, Vector2 a, Vector2 b, float c)
+        public float raycastCallback(Fixture f, Vector2 point, Vector2 normal, float fraction)
         {
             if (f.GetBody().GetType() == BodyType.Static)
             {
@@ -102,12 +102,12 @@ namespace StickRun
             }
             else
             {
-                m_dt -= (float)dt;
-                if (m_dt < 0f)
+                m_maintainDistTimer -= (float)dt;
+                if (m_maintainDistTimer < 0f)
                 {
                     m_maintainDist = m_random.Next(5, 15);
 
-                    m_dt = 4f + (float)(m_random.NextDouble() * 4.0);
+                    m_maintainDistTimer = 4f + (float)(m_random.NextDouble() * 4.0);
                 }
 
                 m_jumpTimer -= (float)dt;
@@ -152,18 +152,18 @@ namespace StickRun
 
             Vector3 myPos = m_positionComp.getPosition();
 
-            if (m_target == null && m_myShare == this.getGameResource().getAITools().getCurrentAIFrame())
+            if (m_target == null && m_aiFrame == this.getGameResource().getAITools().getCurrentAIFrame())
             {
                 float dist = float.MaxValue;
 
                 foreach (GameComponent gc in m_compList)
                 {
                     ComponentHumanPlayer chp = (ComponentHumanPlayer)gc;
-                    GameObject cont = chp.getControllingObject();
+                    GameObject controlled = chp.getControllingObject();
 
-                    if (cont != null)
+                    if (controlled != null)
                     {
-                        ComponentPosition cp = (ComponentPosition)cont.getComponent("position");
+                        ComponentPosition cp = (ComponentPosition)controlled.getComponent("position");
 
                         if (cp != null)
                         {
@@ -192,7 +192,7 @@ namespace StickRun
                                 
                                 if (m_awake == true)
                                 {
-                                    m_target = cont;
+                                    m_target = controlled;
                                     dist = d;
                                 }
                             }
@@ -271,7 +271,7 @@ namespace StickRun
                         else
                         {
                             m_target = null;
-                            m_dt = 0f;
+                            m_maintainDistTimer = 0f;
                         }
                     }
                     else

@@ -54,15 +54,15 @@ namespace StickRun
         /// Keeps the smallest Y among static "ground" hits and returns 1 so Box2D reports every hit
         /// along the ray, not only the nearest.
         /// </summary>
-        public float raycastCallback(Fixture f, Vector2 a, Vector2 b, float c)
+        public float raycastCallback(Fixture f, Vector2 point, Vector2 normal, float fraction)
         {
             if (f.GetBody().GetType() == BodyType.Static)
             {
                 GameObject gameObject = (GameObject)f.GetBody().GetUserData();
 
-                if (gameObject != null && gameObject.getTypeName() == "ground" && a.Y < t_highest.Y)
+                if (gameObject != null && gameObject.getTypeName() == "ground" && point.Y < t_highest.Y)
                 {
-                    t_highest = a;
+                    t_highest = point;
                 }
             }
             return 1;
@@ -95,13 +95,13 @@ namespace StickRun
 
             float additionalZoom = 0;
 
-            int stop = 4;
+            int playersFollowed = 4;
 
             // With the single-player camera style only the first player is followed.
             if (getGameResource().getCurrentGameInfo().m_cameraStyle)
-                stop = 1;
+                playersFollowed = 1;
 
-            for (int i = 0; i < stop; i++)
+            for (int i = 0; i < playersFollowed; i++)
             {
                 GameObject gameObject = m_players[i].getControllingObject();
                 if (m_players[i].isActive())
@@ -119,7 +119,7 @@ namespace StickRun
 
                     if (gameObject != null)
                     {
-                        additionalZoom = (float)Math.Max((float)gameObject.getValue("camera_zoom_addition", 0), additionalZoom);
+                        additionalZoom = Math.Max((float)gameObject.getValue("camera_zoom_addition", 0), additionalZoom);
 
                         ComponentPosition pos = (ComponentPosition)gameObject.getComponent("position");
                         if (pos != null)
@@ -179,13 +179,13 @@ namespace StickRun
             // zero.
             if (count != 0)
             {
-                Vector3 totalPosDivToFloat = totalPos / (float)(count);
+                Vector3 averagePos = totalPos / (float)(count);
 
                 // The first frame with players snaps straight to the target so the camera does not
                 // glide in from the origin.
                 if (!m_set)
-                    m_pos = totalPosDivToFloat;
-                m_targetPos = totalPosDivToFloat;
+                    m_pos = averagePos;
+                m_targetPos = averagePos;
             }
 
             // Exponential easing with a factor of dt times 8; a dt above 0.125 would overshoot the
@@ -207,7 +207,7 @@ namespace StickRun
             // spread gives 18 against 10.
             disp.X /= m_aspectRatio;
 
-            float longestDisp = (float)Math.Max(disp.X, disp.Y);
+            float longestDisp = Math.Max(disp.X, disp.Y);
 
             longestDisp += additionalZoom;
 

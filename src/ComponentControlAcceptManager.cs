@@ -20,7 +20,7 @@ namespace StickRun
 
         string m_name;
 
-        string m_myString;
+        string m_enterPrompt;
 
         string[] m_enables;
 
@@ -46,9 +46,9 @@ namespace StickRun
             m_name = node.getNode("name").getValue();
 
             if (m_maxControllers > 1)
-                m_myString = "Press A to enter " + m_name + " (max. " + m_maxControllers + " players)";
+                m_enterPrompt = "Press A to enter " + m_name + " (max. " + m_maxControllers + " players)";
             else
-                m_myString = "Press A to enter " + m_name + " (max. " + m_maxControllers + " player)";
+                m_enterPrompt = "Press A to enter " + m_name + " (max. " + m_maxControllers + " player)";
         }
 
         public override void unregisterAll()
@@ -100,7 +100,7 @@ namespace StickRun
             {
                 //See if we are within a player. If so, ask to take control
                 float dist;
-                bool somewhere = false;
+                bool nearHumanoid = false;
 
                 foreach (GameComponent gc in m_humanPlayers)
                 {
@@ -126,11 +126,11 @@ namespace StickRun
                                     dist = pos.Length();
 
                                     if (dist < 4)
-                                       somewhere = true;
+                                       nearHumanoid = true;
 
                                     if (dist < 3)
                                     {
-                                        somewhere = true;
+                                        nearHumanoid = true;
                                         break;
                                     }
                                 }

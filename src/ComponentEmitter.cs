@@ -163,7 +163,7 @@ namespace StickRun
                     velocity = velocity + m_dir;
 
                 // The streak points along the velocity; a zero velocity falls back to the diagonal
-                // (1,1,1) direction, which is then normalized-length only if nonzero.
+                // (1,1,1), which is left unnormalized.
                 Microsoft.Xna.Framework.Vector3 endPos = velocity;
                 if (endPos.Length() > 0)
                     endPos.Normalize();

@@ -78,8 +78,8 @@ namespace StickRun
         List<GameObject> gol = getObjectManager().getObjectsByConstraint( m_finder );        
         foreach( GameObject obj in gol )
         {
-          ComponentPosition oP = (ComponentPosition)obj.getComponent( "position" );
-          if ( oP != null )
+          ComponentPosition otherPos = (ComponentPosition)obj.getComponent( "position" );
+          if ( otherPos != null )
           {
             bool isEnemy = true;
             // With no team component, every object in range counts as an enemy, including the
@@ -94,7 +94,7 @@ namespace StickRun
             }
             if ( isEnemy )
             {
-              Vector3 delta = oP.getPosition() - bombPos;
+              Vector3 delta = otherPos.getPosition() - bombPos;
               float distance = delta.Length();
               Vector2 forceDirection = new Vector2( delta.X, delta.Y );
               // An object exactly at the centre is pushed along -Y, because normalising a zero

@@ -41,8 +41,8 @@ namespace StickRun
                     // true.
                     if(!m_hasFired)
                     {
-                        List<GameObject> opponents = getObjectManager().getObjectsByComponentName("team");
-                        foreach(GameObject go in opponents)
+                        List<GameObject> teamObjects = getObjectManager().getObjectsByComponentName("team");
+                        foreach(GameObject go in teamObjects)
                         {
                             ComponentTeam team = (ComponentTeam)go.getComponent("team");
                             if(team.getTeam() != 1)

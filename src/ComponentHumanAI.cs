@@ -81,7 +81,7 @@ namespace StickRun
         /// <summary>
         /// Shared by every AI instance.
         /// </summary>
-        static private Random m_random = new Random();
+        static private Random s_random = new Random();
         static private List<GameObject> s_tempNodeList = new List<GameObject>();
 
         AIControl m_controlInfo = new AIControl();
@@ -120,9 +120,9 @@ namespace StickRun
             {
                 int myTeam = ((ComponentTeam)getRootObject().getComponent("team")).getTeam();
                 
-                // Despite its name, this list also collects pickups worth heading for, so the
+                // This list also collects pickups worth heading for, so the
                 // nearest visible entry may be a pickup rather than an opponent.
-                List<GameObject> enemies = getObjectManager().getObjectsByConstraint(new FinderEnemies(myTeam));
+                List<GameObject> candidates = getObjectManager().getObjectsByConstraint(new FinderEnemies(myTeam));
 
                 // get health pickups if we need em
                 if (((ComponentHealth)getRootObject().getComponent("health")).getHealth() < 50.0f)
@@ -131,7 +131,7 @@ namespace StickRun
 
                     foreach (GameObject pickup in pickups)
                     {
-                        enemies.Add(pickup);
+                        candidates.Add(pickup);
                     }
                 }
 
@@ -142,7 +142,7 @@ namespace StickRun
 
                     foreach (GameObject pickup in pickups)
                     {
-                        enemies.Add(pickup);
+                        candidates.Add(pickup);
                     }
                 }
 
@@ -153,7 +153,7 @@ namespace StickRun
 
                     foreach (GameObject pickup in pickups)
                     {
-                        enemies.Add(pickup);
+                        candidates.Add(pickup);
                     }
                 }
 
@@ -163,13 +163,13 @@ namespace StickRun
 
                     foreach (GameObject pickup in pickups)
                     {
-                        enemies.Add(pickup);
+                        candidates.Add(pickup);
                     }
                 }
 
                 // find nearest visible player or node
 
-                m_target = getGameResource().getAITools().findNearestVisibleOpponent(gunPos, float.MaxValue, enemies);
+                m_target = getGameResource().getAITools().findNearestVisibleOpponent(gunPos, float.MaxValue, candidates);
 
                 // Only fire when the chosen target is a player; pickups and route nodes are walked
                 // to without shooting.
@@ -181,7 +181,7 @@ namespace StickRun
                 {
                     if (m_useNodeNavigation)
                     {
-                        GameObject playerTarget = getGameResource().getAITools().findNearestOpponent(gunPos, enemies);
+                        GameObject playerTarget = getGameResource().getAITools().findNearestOpponent(gunPos, candidates);
 
                         if (playerTarget != null)
                         {
@@ -247,8 +247,8 @@ namespace StickRun
 
                 if (m_fireTarget)
                 {
-                    // Target less than 1 unit above the gun: rockets when farther than 25 units
-                    // away, shotgun when closer. A higher target favours grenades.
+                    // Target above the gun or less than 1 unit below it: rockets when farther than
+                    // 25 units away, shotgun when closer. A lower target favours grenades.
                     if (vectorToTarget.Y < 1.0f)
                     {
                         // do me some horizontals - sorta hit or miss
@@ -278,7 +278,7 @@ namespace StickRun
                 // Horizontal band in which the AI stops walking while firing. A shotgun-holding
                 // target widens it to 35..50 units, and inside 35 the AI backs away.
                 float targMaxXDif = 15.0f;
-                bool targIsFiring = false;
+                bool targHasLauncher = false;
 
                 // well,  depends on the weapon they're holding...
 
@@ -290,12 +290,12 @@ namespace StickRun
 
                     if (name == "rocket_launcher")
                     {
-                        targIsFiring = true;
+                        targHasLauncher = true;
                     }
 
                     if (name == "grenade_launcher")
                     {
-                        targIsFiring = true;
+                        targHasLauncher = true;
                     }
 
                     if (name == "shotgun")
@@ -310,7 +310,7 @@ namespace StickRun
                     // The vertical aim component is used only when firing, so non-player targets
                     // get a flat horizontal aim. Y is negated to flip world-up into the aim
                     // convention.
-                    Vector2 aimDif = new Vector2((float)targetPosition.X - gunPos.X, (m_fireTarget ? - (float)targetPosition.Y + gunPos.Y : 0.0f));
+                    Vector2 aimDif = new Vector2(targetPosition.X - gunPos.X, (m_fireTarget ? - targetPosition.Y + gunPos.Y : 0.0f));
 
                     if (aimDif.Length() > 0.0f)
                     {
@@ -370,11 +370,11 @@ namespace StickRun
                     // has a 25% chance to keep jumping until the next roll.
                     if (m_jumpCounter < 0)
                     {
-                        m_jumpCounter = (float)m_random.NextDouble();
+                        m_jumpCounter = (float)s_random.NextDouble();
 
-                        if (targIsFiring)
+                        if (targHasLauncher)
                         {
-                            m_randJump = (m_random.NextDouble() > 0.75);
+                            m_randJump = (s_random.NextDouble() > 0.75);
                         }
                         else
                         {
@@ -388,7 +388,7 @@ namespace StickRun
                     }
 
                     // Only horizontal movement is sent; vertical travel comes from jumping.
-                    m_controlInfo.setMovement(new Vector2((float)vectorToTarget.X, 0.0f));
+                    m_controlInfo.setMovement(new Vector2(vectorToTarget.X, 0.0f));
                 }
 
                 m_lastAim = targetPosition;

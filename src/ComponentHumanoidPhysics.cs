@@ -265,7 +265,7 @@ namespace StickRun
         /// Ray cast filter: the first static fixture stops the ray (return 0) and sets m_hitStatic;
         /// other bodies are passed through (return 1).
         /// </summary>
-        public float raycastCallback(Fixture f, Vector2 a, Vector2 b, float c)
+        public float raycastCallback(Fixture f, Vector2 point, Vector2 normal, float fraction)
         {
             if (f.GetBody().GetType() == BodyType.Static)
             {
@@ -361,7 +361,7 @@ namespace StickRun
             }
             else
             {
-                m_timeInAir += (float)dt;
+                m_timeInAir += delta;
 
                 // Off the ground against a wall: the slide animation variant depends on which side
                 // is hit relative to the facing direction.
@@ -421,11 +421,11 @@ namespace StickRun
 
             float speedDiff = targetSpeed - m_walkVelocity;
 
-            float totalForce = delta * acceleration;
+            float maxChange = delta * acceleration;
 
             // Walk speed moves toward the target by at most delta * acceleration; e.g. at dt 0.02
             // on the ground it changes by up to 2.4 per frame.
-            float change = Math.Min(Math.Abs(speedDiff), totalForce) * Math.Sign(speedDiff);
+            float change = Math.Min(Math.Abs(speedDiff), maxChange) * Math.Sign(speedDiff);
 
             m_walkVelocity += change;
 
@@ -434,13 +434,13 @@ namespace StickRun
                 // In the air motion is purely horizontal plus gravity, so the stored normal is
                 // reset to point down the Y axis.
                 m_groundNormal.Y = 1;
-                m_gravity += 32.076f * (float)dt;
+                m_gravity += PhysicsManager.s_gravity * delta;
                 // While the jump velocity is still upward, gravity decays it instead of
                 // accumulating in m_gravity, so the pull is not counted twice.
                 if (m_jumpVelocity < 0.0f)
                 {
-                    m_jumpVelocity += 32.076f * (float)dt;
-                    m_gravity -= 32.076f * (float)dt;
+                    m_jumpVelocity += PhysicsManager.s_gravity * delta;
+                    m_gravity -= PhysicsManager.s_gravity * delta;
                 }
 
                 // Once the jump velocity turns downward, it is folded into m_gravity and cleared.
@@ -590,7 +590,7 @@ namespace StickRun
 
                 if (normal.Y < 0)
                 {
-                    // A normal more than halfway downward (Y below -0.5) counts as ground.
+                    // A normal more than halfway upward (Y below -0.5) counts as ground.
                     if (normal.Y < -0.5f)
                     {
                         m_canJump = true;

@@ -65,14 +65,14 @@ namespace StickRun
         m_hHeight = height / 2;
         // With a bottom-left origin the box is shifted by +half width in X and -half height in Y.
         // For example, w=2, h=4 gives X from 0 to 2 and Y from -4 to 0.
-        float plusOrZeroX = (originIsBottomLeft) ? m_hWidth : 0;
-        float plusOrZeroY = (originIsBottomLeft) ? -m_hHeight : 0;
+        float offsetX = (originIsBottomLeft) ? m_hWidth : 0;
+        float offsetY = (originIsBottomLeft) ? -m_hHeight : 0;
         m_points = new Vector2[4]
         {
-          new Vector2() { X =  m_hWidth + plusOrZeroX, Y =  m_hHeight + plusOrZeroY },
-          new Vector2() { X = -m_hWidth + plusOrZeroX, Y =  m_hHeight + plusOrZeroY },
-          new Vector2() { X = -m_hWidth + plusOrZeroX, Y = -m_hHeight + plusOrZeroY },
-          new Vector2() { X =  m_hWidth + plusOrZeroX, Y = -m_hHeight + plusOrZeroY }
+          new Vector2() { X =  m_hWidth + offsetX, Y =  m_hHeight + offsetY },
+          new Vector2() { X = -m_hWidth + offsetX, Y =  m_hHeight + offsetY },
+          new Vector2() { X = -m_hWidth + offsetX, Y = -m_hHeight + offsetY },
+          new Vector2() { X =  m_hWidth + offsetX, Y = -m_hHeight + offsetY }
         };
       }
       public override void transformPoints( Matrix t )
@@ -152,10 +152,10 @@ namespace StickRun
       DataNode wNode = node.getNode( "w" );
       if ( wNode != null )
       {
-        DataNode zeroNode = node.getNode( "origin_is_bottom_left" );
+        DataNode bottomLeftNode = node.getNode( "origin_is_bottom_left" );
         // "w" requires "h" as well; a box takes priority over "r", which takes priority over
         // "points".
-        return new Box( wNode.getValueF(), node.getNode( "h" ).getValueF(), ( zeroNode != null ) ? zeroNode.getValueB() : false );
+        return new Box( wNode.getValueF(), node.getNode( "h" ).getValueF(), ( bottomLeftNode != null ) ? bottomLeftNode.getValueB() : false );
       }
       DataNode rNode = node.getNode( "r" );
       if ( rNode != null )
@@ -227,7 +227,7 @@ namespace StickRun
       // Without a position component the body starts at the origin and is never updated.
       if ( m_position != null )
       {
-        // registerAll below adds this component again, so the update manager receives it twice.
+        // registerAll below adds this component again; the update manager skips the second add.
         gr.getUpdateManager().addUpdatable( this );
         Vector3 v = m_position.getPosition();
         bodyDef.position = new Vector2( v.X, v.Y );

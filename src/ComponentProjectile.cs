@@ -118,7 +118,7 @@ namespace StickRun
 
                     if (m_grenade)
                     {
-                        if (((GameObject)m.getOther()).getComponent("health") != null)
+                        if (o.getComponent("health") != null)
                         {
                             deleteMe = true;
                         }

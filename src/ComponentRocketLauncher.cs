@@ -180,13 +180,13 @@ namespace StickRun
             return m_fireCountdown <= 0 && m_enabled;
         }
 
-        void fire(Vector3 shootPos, float aAngle, MessageControlInfo mci)
+        void fire(Vector3 shootPos, float angle, MessageControlInfo mci)
         {
             GameResource resource = getGameResource();
             GameObject newObject = resource.getGameObjectManager().addObject(m_toShoot);
 
-            newObject.sendMessage(new MessageTeleport(shootPos, (float)aAngle));
-            newObject.sendMessage(new MessageSetAngle((float)aAngle));
+            newObject.sendMessage(new MessageTeleport(shootPos, angle));
+            newObject.sendMessage(new MessageSetAngle(angle));
 
             ComponentTeam t = (ComponentTeam)getRootObject().getComponent("team");
 

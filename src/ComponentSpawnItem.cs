@@ -47,8 +47,8 @@ namespace StickRun
                 m_timer -= (float)dt;
                 if (m_timer < 0.0f)
                 {
-                    string obj = m_spawnObjects[GameResource.s_random.Next(0, m_spawnObjects.Count)];
-                    m_spawnedObject = getObjectManager().addObject(obj);
+                    string objectFile = m_spawnObjects[GameResource.s_random.Next(0, m_spawnObjects.Count)];
+                    m_spawnedObject = getObjectManager().addObject(objectFile);
                     // The position component is looked up on every spawn rather than cached.
                     m_spawnedObject.sendMessage(new MessageTeleport(((ComponentPosition)getRootObject().getComponent("position")).getPosition(), 0.0f));
                 }

@@ -73,7 +73,7 @@ namespace StickRun
             if (m_timer < 0.0f)
             {
                 // Next delay = min + random(0..max-min) + random(0..random). For example, min 2,
-                // max 6 and random 1 give a delay from 2 to 9.
+                // max 6 and random 1 give a delay from 2 to 7.
                 m_timer = (float)(s_random.NextDouble() * m_timerRandom) + m_timerMin + (float)(s_random.NextDouble() * (m_timerMax - m_timerMin));
                 // The degrade factor shrinks the maximum delay on each spawn, never below the
                 // minimum; for example, 0.9 turns 6 into 5.4.

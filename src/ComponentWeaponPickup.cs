@@ -26,8 +26,8 @@ namespace StickRun
                 // place.
                 if (obj.getTypeName() == "player")
                 {
-                    int nRockets = obj.numOfComponent("rocket_launcher");
-                    for (int n = 0; n < nRockets; n++)
+                    int nLaunchers = obj.numOfComponent("rocket_launcher");
+                    for (int n = 0; n < nLaunchers; n++)
                     {
                         ComponentRocketLauncher r = (ComponentRocketLauncher)obj.getComponent("rocket_launcher", n);
                         // The player may carry several rocket_launcher components, and every one

@@ -63,8 +63,8 @@ namespace StickRun
             if (m_update == true)
             {
                 int weaponIndexMax = m_allowedWeapons.Count;
-                // Wraps an out-of-range index; with no weapons the index becomes -1 and nothing is
-                // enabled.
+                // Wraps an out-of-range index: past the end to 0, below 0 to the last weapon; with no
+                // weapons nothing is enabled.
                 if (m_weaponIndex >= weaponIndexMax)
                 {
                     m_weaponIndex = 0;
@@ -82,9 +82,9 @@ namespace StickRun
                 m_update = false;
 
                 // Keeps any human player controlling this object in step with the chosen index.
-                foreach (GameComponent go in m_compList)
+                foreach (GameComponent gc in m_compList)
                 {
-                    ComponentHumanPlayer chp = (ComponentHumanPlayer)go;
+                    ComponentHumanPlayer chp = (ComponentHumanPlayer)gc;
                     if (chp.getControllingObject() == getRootObject())
                     {
                         chp.setWeaponIndex(m_weaponIndex);

@@ -33,11 +33,11 @@ namespace StickRun
         public ControlInfo(int padIndex, GameResource gr)
         {
             m_gameResource = gr;
-            // 14 covers every Control value indexed here; update casts 0..13 to Control.
-            m_downPreviously = new bool[14];
-            m_down = new bool[14];
+            // One entry per Control value; update casts each index to Control.
+            m_downPreviously = new bool[(int)Control.eMax];
+            m_down = new bool[(int)Control.eMax];
 
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < (int)Control.eMax; i++)
             {
                 m_downPreviously[i] = false;
                 m_down[i] = false;
@@ -110,7 +110,7 @@ namespace StickRun
         public void update(float dt)
         {
             // get [prev] info for controls
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < (int)Control.eMax; i++)
             {
                 // The previous state is copied before sampling so pressedThisFrame sees only a
                 // rising edge.

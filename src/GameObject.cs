@@ -154,9 +154,9 @@ namespace StickRun
 
         public void linkup()
         {
-            foreach (List<GameComponent> type in m_componentList.Values)
+            foreach (List<GameComponent> components in m_componentList.Values)
             {
-                foreach (GameComponent comp in type)
+                foreach (GameComponent comp in components)
                 {
                     comp.linkup();
                 }
@@ -165,9 +165,9 @@ namespace StickRun
 
         public void sendMessage(Message msg)
         {
-            foreach (List<GameComponent> type in m_componentList.Values)
+            foreach (List<GameComponent> components in m_componentList.Values)
             {
-                foreach (GameComponent comp in type)
+                foreach (GameComponent comp in components)
                 {
                     comp.sendMessage(msg);
                 }
@@ -179,30 +179,30 @@ namespace StickRun
         public string getTypeName() { return m_typeName; }
 
 
-        public float getValue(string value, float def)
+        public float getValue(string name, float def)
         {
             float ret = def;
             // TryGetValue sets the out value to default on a miss, so the default is assigned
             // again afterwards.
-            if (!m_floatMap.TryGetValue(value, out ret))
+            if (!m_floatMap.TryGetValue(name, out ret))
                 ret = def;
             return ret;
         }
-        public int getValue(string value, int def)
+        public int getValue(string name, int def)
         {
             int ret = def;
-            if (!m_intMap.TryGetValue(value, out ret))
+            if (!m_intMap.TryGetValue(name, out ret))
                 ret = def;
             return ret;
         }
-        public void setValue(string value, int val)
+        public void setValue(string name, int val)
         {
-            m_intMap[value] = val;
+            m_intMap[name] = val;
         }
-        public string getStringValue(string value, string def)
+        public string getStringValue(string name, string def)
         {
             string ret = def;
-            if (!m_stringMap.TryGetValue(value, out ret))
+            if (!m_stringMap.TryGetValue(name, out ret))
                 ret = def;
             return ret;
         }
@@ -213,9 +213,9 @@ namespace StickRun
         /// </summary>
         public void unregisterAll()
         {
-            foreach (List<GameComponent> type in m_componentList.Values)
+            foreach (List<GameComponent> components in m_componentList.Values)
             {
-                foreach (GameComponent comp in type)
+                foreach (GameComponent comp in components)
                 {
                     comp.unregisterAll();
                 }

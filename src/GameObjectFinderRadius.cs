@@ -27,9 +27,9 @@ namespace StickRun
             }
 
             // Unsquared distance compared directly with the radius.
-            float distanceSq = (posInfo.getPosition() - m_pos).Length();
+            float distance = (posInfo.getPosition() - m_pos).Length();
 
-            return (distanceSq <= m_radius);
+            return (distance <= m_radius);
         }
 
         private Vector3 m_pos;

@@ -26,9 +26,9 @@ namespace StickRun
                 }
 
                 // Plain distance, not squared, so radius is compared in world units.
-                float distanceSq = (posInfo.getPosition() - m_pos).Length();
+                float distance = (posInfo.getPosition() - m_pos).Length();
 
-                return (distanceSq <= m_radius);
+                return (distance <= m_radius);
             }
 
             return false;

@@ -60,8 +60,7 @@ namespace StickRun
     public GameObject addObject( String filename )
     {
       DataNode node = DataNodeResource.getDataNode( filename );
-      GameObject gameObject = addObject( node );
-      return gameObject;
+      return addObject( node );
     }
 
     /**

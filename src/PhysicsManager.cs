@@ -64,21 +64,21 @@ namespace StickRun
 
         public void BeginContact(Contact contact)
         {
-            Object objA1 = contact.GetFixtureA().GetBody().GetUserData();
-            Object objB1 = contact.GetFixtureB().GetBody().GetUserData();
+            Object userDataA = contact.GetFixtureA().GetBody().GetUserData();
+            Object userDataB = contact.GetFixtureB().GetBody().GetUserData();
             // Either body may have non-GameObject user data or none; each side is told about the
             // other independently.
-            GameObject objA = objA1 as GameObject;
+            GameObject objA = userDataA as GameObject;
             if (objA != null)
             {
-                objA.sendMessage(new MessageContact(objB1,  contact));
+                objA.sendMessage(new MessageContact(userDataB,  contact));
             }
 
-            GameObject objB = objB1 as GameObject;
+            GameObject objB = userDataB as GameObject;
 
             if (objB != null)
             {
-                objB.sendMessage(new MessageContact(objA1, contact));
+                objB.sendMessage(new MessageContact(userDataA, contact));
             }
 
         }
@@ -101,21 +101,21 @@ namespace StickRun
             {
                 return;
             }
-            Object objA1 = A.GetBody().GetUserData();
-            Object objB1 = B.GetBody().GetUserData();
+            Object userDataA = A.GetBody().GetUserData();
+            Object userDataB = B.GetBody().GetUserData();
 
             // Each message carries the other body's object; the bool records which side of the
             // contact it came from.
-            MessageContact mesB = new MessageContact(objB1, contact, ref impulse, true);
-            MessageContact mesA = new MessageContact(objA1, contact, ref impulse, false);
+            MessageContact mesB = new MessageContact(userDataB, contact, ref impulse, true);
+            MessageContact mesA = new MessageContact(userDataA, contact, ref impulse, false);
 
-            GameObject objA = objA1 as GameObject;
+            GameObject objA = userDataA as GameObject;
             if (objA != null)
             {
                 objA.sendMessage( mesB );
             }
 
-            GameObject objB = objB1 as GameObject;
+            GameObject objB = userDataB as GameObject;
 
             if (objB != null)
             {

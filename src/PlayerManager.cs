@@ -71,10 +71,10 @@ namespace StickRun
             m_unmodMousePos = new Vector2(x, y);
             // The screen point is put through the inverse camera matrix so aiming works in world
             // coordinates; the raw point is kept for menu hit tests.
-            var m1 = m_gameResource.getRenderScene().getCamera().get();
-            var m2 = Matrix.Invert(m1);
+            var cameraMatrix = m_gameResource.getRenderScene().getCamera().get();
+            var screenToWorld = Matrix.Invert(cameraMatrix);
 
-            m_mousePos = Vector2.Transform(new Vector2(x, y), m2);
+            m_mousePos = Vector2.Transform(new Vector2(x, y), screenToWorld);
         }
         public Vector2 getUnmodifiedMouse()
         {

@@ -50,8 +50,8 @@ namespace StickRun
             if (m_currentState != null)
             {
                 m_currentState.update(deltaTime);
-                String str = m_currentState.getTransition();
-                if (str != null)
+                String transition = m_currentState.getTransition();
+                if (transition != null)
                 {
                     m_currentState.exit();
                     // Drawing is held off while exit and enter run so a half-set-up state is not
@@ -61,7 +61,7 @@ namespace StickRun
                     // again.
                     foreach (State state in m_states)
                     {
-                        if (state.getName().CompareTo(str) == 0)
+                        if (state.getName().CompareTo(transition) == 0)
                         {
                             m_currentState = state;
                         }
