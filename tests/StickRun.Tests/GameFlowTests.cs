@@ -11,7 +11,7 @@ using Xunit;
 namespace StickRun.Tests
 {
     /// <summary>
-    /// The jobs from the level choice to the end of a match, each played through MainPage's states
+    /// The flow from the level choice to the end of a match, each played through MainPage's states
     /// as the program joins them.
     /// </summary>
     [Collection("Game")]
@@ -164,9 +164,9 @@ namespace StickRun.Tests
             m_game.step(1);
             Assert.Contains(m_game.Page.LayoutRoot.Children, e => e is System.Windows.Shapes.Rectangle && e.Opacity == 0.5);
 
-            bool camera = m_game.Resource.getCurrentGameInfo().m_cameraStyle;
+            bool cameraStyle = m_game.Resource.getCurrentGameInfo().m_cameraStyle;
             m_game.click(400, 115);
-            Assert.NotEqual(camera, m_game.Resource.getCurrentGameInfo().m_cameraStyle);
+            Assert.NotEqual(cameraStyle, m_game.Resource.getCurrentGameInfo().m_cameraStyle);
             m_game.click(400, 165);
             Assert.Contains("Music: Off", m_game.texts());
             Assert.DoesNotContain(m_game.Page.LayoutRoot.Children, e => e is MediaElement && ((MediaElement)e).Source != null);

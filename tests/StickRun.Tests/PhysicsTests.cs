@@ -70,11 +70,11 @@ namespace StickRun.Tests
                 new Vector2(halfWidth, halfHeight), new Vector2(-halfWidth, halfHeight),
             };
             shape.Set(corners, corners.Length);
-            FixtureDef fixture = new FixtureDef();
-            fixture.shape = shape;
-            fixture.density = 1;
-            fixture.isSensor = sensor;
-            body.CreateFixture(fixture);
+            FixtureDef fixtureDef = new FixtureDef();
+            fixtureDef.shape = shape;
+            fixtureDef.density = 1;
+            fixtureDef.isSensor = sensor;
+            body.CreateFixture(fixtureDef);
             return body;
         }
 
