@@ -7,7 +7,6 @@ namespace Box2D.XNA
     public enum BodyType
     {
         Static,
-        Kinematic,
         Dynamic,
     }
 

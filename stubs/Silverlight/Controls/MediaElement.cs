@@ -14,12 +14,6 @@ namespace System.Windows.Controls
         MediaElementState m_reportedState = MediaElementState.Closed;
         bool m_changePending;
 
-        /// <summary>
-        /// Raised through the dispatcher after Play or Stop, never inside them; at most one raise is
-        /// pending, and it happens only if the state differs from the one last reported.
-        /// </summary>
-        public event RoutedEventHandler CurrentStateChanged;
-
         /// <summary>Raised through the dispatcher after a stream source has been reported playing.</summary>
         public event RoutedEventHandler MediaEnded;
 
@@ -79,7 +73,6 @@ namespace System.Windows.Controls
             if (CurrentState != m_reportedState)
             {
                 m_reportedState = CurrentState;
-                CurrentStateChanged?.Invoke(this, new RoutedEventArgs());
                 if (CurrentState == MediaElementState.Playing && m_streamSource != null)
                 {
                     Deployment.Current.Dispatcher.BeginInvoke(end);
